@@ -1,0 +1,407 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.UI;
+using MivoDor.Commands;
+using MivoDor.Datas;
+using MivoDor.Datas.FamilyManager;
+using MivoDor.Dialogs;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+
+namespace MivoDor.Commands
+{
+    /// <summary>
+    /// The command opens its own transactions, one per family edit plus one for the import, so
+    /// Revit must not wrap it in one.
+    /// </summary>
+    [TransactionAttribute(TransactionMode.Manual)]
+    public class ImportMivoDorDatas : IExternalCommand, IExternalCommandAvailability
+    {
+
+        #region PRIVATE VARIABLES
+        private ExternalCommandData CommandData;
+        #endregion
+
+        #region PUBLIC METHODS
+        /// <summary>
+        /// Method for revit external command
+        /// </summary>
+        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            CommandData = commandData;
+
+            // Centre of the primary screen's working area, so a 1920x1040 area at the origin gives
+            // (960, 520).
+            int iCenterX = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Left + (System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Right - System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Left) / 2;
+            int iCenterY = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Top + (System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Bottom - System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Top) / 2;
+            // Offsets of 150 put the top-left corner so that a 300x300 progress window would sit
+            // centred.
+            int iLeft = iCenterX - 150, iTop = iCenterY - 150;
+
+            ProgressStatusUI progress = new ProgressStatusUI(iLeft, iTop);
+            // All work runs once the dialog has rendered, so status updates can show while
+            // ShowDialog blocks Execute.
+            progress.ContentRendered += new EventHandler(Progress_ContentRendered);
+            progress.ShowDialog();
+
+            // Success is returned even when the template is missing or the import rolls back,
+            // since failures are handled inside the handler.
+            return Result.Succeeded;
+        }
+
+        /// <summary>
+        /// Methode when mainwindow is renderer
+        /// </summary>
+        private void Progress_ContentRendered(object sender, EventArgs ev)
+        {
+            // Only valid while this handler is attached to a ProgressStatusUI; any other sender
+            // gives null and the first status call throws.
+            ProgressStatusUI progress = sender as ProgressStatusUI;
+
+            // Ouverture du fichier de gabarit pour importer les types de données
+            progress.UpdateStatus("Ouverture du gabarit MivoDor", 0);
+            string sMyDocumentPath = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            // The template path is fixed under the user's Documents folder; nothing is imported
+            // unless the file is there.
+            string sTemplatePath = System.IO.Path.Combine(sMyDocumentPath, "MivoDor", "MivoDor_Gabarit_2019.rte");
+            Document DocTemplate = CommandData.Application.ActiveUIDocument.Document.Application.OpenDocumentFile(sTemplatePath);
+            if (DocTemplate != null)
+            {
+                progress.UpdateStatus("Création des paramètres MivoDor d'ossature", 10);
+                // Framing families lacking the parameter are edited and reloaded one by one,
+                // before the import transaction opens, because EditFamily cannot run while a
+                // transaction is open on the project.
+                foreach (Element elem in new FilteredElementCollector(CommandData.Application.ActiveUIDocument.Document).
+                    OfCategory(BuiltInCategory.OST_StructuralFraming))
+                {
+                    if (elem is FamilyInstance)
+                    {
+                        FamilyInstance instance = elem as FamilyInstance;
+                        // The lookup is per instance, so a family with several placed instances
+                        // may be checked again after it was reloaded.
+                        if (ParametersMgr.FindParameter(instance.Document, "MivoDorConnected", instance) == null)
+                        {
+                            Document famDoc = CommandData.Application.ActiveUIDocument.Document.EditFamily(instance.Symbol.Family);
+                            using (Transaction transEditFamily = new Transaction(famDoc, "MivoDor Add Connected Parameter"))
+                            {
+                                try
+                                {
+                                    transEditFamily.Start();
+                                    // The family document needs its own transaction; a failure
+                                    // rolls back only that family and moves to the next instance.
+                                    ParametersMgr.CreateFamilyParameter(famDoc, BuiltInParameterGroup.INVALID, "MivoDorConnected", false);
+                                    // Reloading replaces the family in the project with
+                                    // FamilyLoadOptions deciding overwrite behaviour.
+                                    famDoc.LoadFamily(CommandData.Application.ActiveUIDocument.Document, new FamilyLoadOptions());
+                                    transEditFamily.Commit();
+                                }
+                                catch
+                                {
+                                    transEditFamily.RollBack();
+                                    continue;
+                                }
+                            }
+                        }
+                    }
+                }
+
+                using (Transaction trans = new Transaction(CommandData.Application.ActiveUIDocument.Document, "MivoDor Import Datas"))
+                {
+                    try
+                    {
+                        trans.Start();
+                        // Ids collected here belong to the template document and are copied in one
+                        // batch after both floor types and materials are gathered.
+                        List<ElementId> collacted = new List<ElementId>();
+
+                        // Recuperation type de sol
+                        progress.UpdateStatus("Import des planchers MivoDor", 20);
+                        foreach (Element elemfloor in new FilteredElementCollector(DocTemplate).OfCategory(BuiltInCategory.OST_Floors))
+                        {
+                            if (elemfloor is FloorType)
+                            {
+                                FloorType floot = elemfloor as FloorType;
+                                // Only these three floor type names are imported; names must match
+                                // exactly, including spaces and accents.
+                                if (floot.Name == "_MivoDor_Alveolé_37cm" || floot.Name == "_MivoDor_Collaborant_18 cm" || floot.Name == "_MivoDor_Predalles_22 cm")
+                                {
+                                    // Recuperation si type de plancher existe
+                                    bool bExist = false;
+                                    // A floor type that already exists by name in the project is
+                                    // not copied, but the load values below are still set.
+                                    foreach (Element elementType in new FilteredElementCollector(CommandData.Application.ActiveUIDocument.Document).OfCategory(BuiltInCategory.OST_Floors).WhereElementIsElementType())
+                                    {
+                                        if ((elementType as FloorType).Name == floot.Name)
+                                        {
+                                            bExist = true;
+                                            break;
+                                        }
+                                    }
+
+                                    // Guards against adding the same template id twice.
+                                    if (bExist == false && collacted.Contains(floot.Id) == false)
+                                    {
+                                        collacted.Add(floot.Id);
+                                    }
+
+                                    // Creation de paramètre de charges d'exploitation
+                                    Parameter parameter = null;
+                                    Parameter parameter1 = null;
+                                    foreach (Parameter param in floot.Parameters)
+                                    {
+                                        if (param.Definition.Name == "Charge d'Exploitation")
+                                            parameter = param;
+                                        if (param.Definition.Name == "Charge Permanente")
+                                            parameter1 = param;
+                                    }
+
+                                    // When missing, a project parameter bound to floors is created
+                                    // instead.
+                                    if (parameter == null)
+                                    {
+                                        parameter = ParametersMgr.CreateParameter(CommandData.Application.ActiveUIDocument.Document,
+                                            BuiltInCategory.OST_Floors, "Charge d'Exploitation", true);
+                                    }
+                                    if (parameter1 == null)
+                                    {
+                                        parameter1 = ParametersMgr.CreateParameter(CommandData.Application.ActiveUIDocument.Document,
+                                            BuiltInCategory.OST_Floors, "Charge Permanente", true);
+                                    }
+
+                                    if (parameter != null)
+                                    {
+                                        // 250 daN/m² live load and 100 daN/m² permanent load,
+                                        // converted to Revit internal units before storing.
+                                        parameter.Set(UnitUtils.ConvertToInternalUnits(250.0, DisplayUnitType.DUT_DECANEWTONS_PER_SQUARE_METER));
+                                    }
+                                    if (parameter1 != null)
+                                    {
+                                        parameter1.Set(UnitUtils.ConvertToInternalUnits(100.0, DisplayUnitType.DUT_DECANEWTONS_PER_SQUARE_METER));
+                                    }
+                                }
+                            }
+                        }
+
+                        // Initialisation des types de profilés à importer
+                        string sPath = System.IO.Path.Combine(System.IO.Path.Combine(sMyDocumentPath, "MivoDor", "Familles_MivoDor"), "2019");
+                        string sIPEurl = System.IO.Path.Combine(sPath, "IPE.rfa");
+
+                        // Chargement type profilé i
+                        ElementId sIpeFamilyType = null;
+                        ElementId sIpePoteauFamilyType = null;
+                        progress.UpdateStatus("Import des ossatures IPE MivoDor", 30);
+                        {
+                            if (File.Exists(sIPEurl))
+                            {
+                                FamilySymbol symbolIPE = null;
+                                // Each file loads a plain type and a connected variant; a missing
+                                // file silently skips both.
+                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sIPEurl, "IPE000_MivoDor",
+                                    new FamilyLoadOptions(), out symbolIPE);
+                                if (symbolIPE != null)
+                                {
+                                    sIpeFamilyType = symbolIPE.Id;
+                                }
+
+                                symbolIPE = null;
+                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sIPEurl, "IPE000_MivoDor_Connectée",
+                                    new FamilyLoadOptions(), out symbolIPE);
+                            }
+                        }
+
+                        // Chargement type profilé HEA
+                        string sIPEHEAurl = System.IO.Path.Combine(sPath, "HE-A.rfa");
+
+                        progress.UpdateStatus("Import des ossatures HE-A MivoDor", 40);
+                        {
+                            if (File.Exists(sIPEHEAurl))
+                            {
+                                FamilySymbol symbolIPE = null;
+                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sIPEHEAurl, "HEA000_MivoDor",
+                                    new FamilyLoadOptions(), out symbolIPE);
+                                symbolIPE = null;
+                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sIPEHEAurl, "HEA000_MivoDor_Connectée",
+                                    new FamilyLoadOptions(), out symbolIPE);
+                            }
+                        }
+
+                        // Chargement type profilé HEB
+                        string sIPEHEBurl = System.IO.Path.Combine(sPath, "HE-B.rfa");
+                        progress.UpdateStatus("Import des ossatures HE-B MivoDor", 50);
+                        {
+                            if (File.Exists(sIPEHEBurl))
+                            {
+                                FamilySymbol symbolIPE = null;
+                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sIPEHEBurl, "HEB000_MivoDor",
+                                    new FamilyLoadOptions(), out symbolIPE);
+                                symbolIPE = null;
+                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sIPEHEBurl, "HEB000_MivoDor_Connectée",
+                                    new FamilyLoadOptions(), out symbolIPE);
+                            }
+                        }
+
+                        // Chargement type profilé CB
+                        string sIPECBurl = Path.Combine(sPath, "Poutre CB.rfa");
+                        progress.UpdateStatus("Import des ossatures CB MivoDor", 60);
+                        {
+                            if (File.Exists(sIPECBurl))
+                            {
+                                FamilySymbol symbolIPE = null;
+
+                                // The CB family has only a connected type loaded, so it never
+                                // becomes a default.
+                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sIPECBurl, "PoutreCB000_MivoDor_Connectée",
+                                    new FamilyLoadOptions(), out symbolIPE);
+                            }
+                        }
+
+                        // Chargement poteau i
+                        progress.UpdateStatus("Import des poteaux IPE MivoDor", 70);
+                        {
+                            string sIPEPoteauurl = System.IO.Path.Combine(sPath, "Poteau IPE.rfa");
+                            if (File.Exists(sIPEPoteauurl))
+                            {
+                                FamilySymbol symbolIPE = null;
+                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sIPEPoteauurl, "IPE000_MivoDor",
+                                    new FamilyLoadOptions(), out symbolIPE);
+                                if (symbolIPE != null)
+                                {
+                                    sIpePoteauFamilyType = symbolIPE.Id;
+                                }
+
+                            }
+                        }
+
+                        // Chargement poteau HEA
+                        progress.UpdateStatus("Import des poteaux HE-A MivoDor", 80);
+                        {
+                            string sIPEPoteaueHAurl = System.IO.Path.Combine(sPath, "Poteau HE-A.rfa");
+                            if (File.Exists(sIPEPoteaueHAurl))
+                            {
+                                FamilySymbol symbolIPE = null;
+                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sIPEPoteaueHAurl, "HEA000_MivoDor",
+                                    new FamilyLoadOptions(), out symbolIPE);
+                            }
+                        }
+
+                        // Chargement poteau HEB
+                        progress.UpdateStatus("Import des poteaux HE-B MivoDor", 90);
+                        {
+                            string sIPEPoteaueHBurl = System.IO.Path.Combine(sPath, "Poteau HE-B.rfa");
+                            if (File.Exists(sIPEPoteaueHBurl))
+                            {
+                                FamilySymbol symbolIPE = null;
+                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sIPEPoteaueHBurl, "HEB000_MivoDor",
+                                    new FamilyLoadOptions(), out symbolIPE);
+                            }
+                        }
+
+                        // Recuperation des matériaux
+                        progress.UpdateStatus("Import des matériaux MivoDor", 95);
+                        foreach (Element elemmat in new FilteredElementCollector(DocTemplate).OfCategory(BuiltInCategory.OST_Materials))
+                        {
+                            if (elemmat is Material)
+                            {
+                                Material mat = elemmat as Material;
+                                if (mat.Name == "Acier de construction S275" || mat.Name == "Acier de construction S355" ||
+                                    mat.Name == "Acier de construction S460")
+                                {
+                                    // Steel materials S275, S355 and S460 are added to the same
+                                    // copy batch as the floor types.
+                                    if (collacted.Contains(mat.Id) == false)
+                                    {
+                                        collacted.Add(mat.Id);
+                                    }
+                                }
+                            }
+                        }
+
+                        CopyPasteOptions options = new CopyPasteOptions();
+                        // On a name clash the project's existing type is kept and the template one
+                        // is dropped.
+                        options.SetDuplicateTypeNamesHandler(new MivoDorDuplicateNameHandler());
+
+                        // Throws if the id list is empty, which lands in the catch and rolls the
+                        // whole import back.
+                        ICollection<ElementId> newElementIds = ElementTransformUtils.CopyElements(DocTemplate, collacted,
+                            CommandData.Application.ActiveUIDocument.Document, Transform.Identity, options);
+
+                        ElementId floortypeId = null;
+                        // The first floor type among the copied elements becomes the default;
+                        // order of the returned ids decides which.
+                        foreach (ElementId elem in newElementIds)
+                        {
+                            Element element = CommandData.Application.ActiveUIDocument.Document.GetElement(elem);
+                            if (element is FloorType && floortypeId == null)
+                            {
+                                floortypeId = element.Id;
+                            }
+                        }
+
+                        if (floortypeId != null)
+                            CommandData.Application.ActiveUIDocument.Document.SetDefaultElementTypeId(ElementTypeGroup.FloorType, floortypeId);
+
+                        ElementId PoutreCategorie = new ElementId(BuiltInCategory.OST_StructuralFraming);
+                        ElementId PoteauCategorie = new ElementId(BuiltInCategory.OST_StructuralColumns);
+
+                        if (sIpeFamilyType != null)
+                        {
+                            CommandData.Application.ActiveUIDocument.Document.SetDefaultFamilyTypeId(PoutreCategorie, sIpeFamilyType);
+                        }
+                        if (sIpePoteauFamilyType != null)
+                        {
+                            CommandData.Application.ActiveUIDocument.Document.SetDefaultFamilyTypeId(PoteauCategorie, sIpePoteauFamilyType);
+                        }
+
+                        StructuralSettings setting = StructuralSettings.GetStructuralSettings(CommandData.Application.ActiveUIDocument.Document);
+                        // Turns on automatic support checking for analytical members in the
+                        // project.
+                        setting.AnalyticalModelAutoCheckMemberSupports = true;
+
+                        // The dialog is closed before commit; on an exception the dialog is left
+                        // open.
+                        progress.Close();
+
+                        trans.Commit();
+                    }
+                    catch
+                    {
+                        // Any failure undoes all project changes in this transaction, including
+                        // parameter creation and family loads.
+                        trans.RollBack();
+                    }
+                }
+
+                // Closed without saving, so changes made to the template's floor type parameters
+                // are discarded.
+                DocTemplate.Close(false);
+            }
+        }
+
+        /// <summary>
+        /// Method for revit external command availability
+        /// </summary>
+        public bool IsCommandAvailable(UIApplication applicationData, CategorySet selectedCategories)
+        {
+            // Needs an open document, since Execute reads the active document.
+            if (applicationData.ActiveUIDocument != null)
+                return true;
+            return false;
+        }
+        #endregion
+
+        /// <summary>
+        /// Makes CopyElements keep the destination's types when a copied type shares a name.
+        /// </summary>
+        private class MivoDorDuplicateNameHandler : IDuplicateTypeNamesHandler
+        {
+            public DuplicateTypeAction OnDuplicateTypeNamesFound(DuplicateTypeNamesHandlerArgs args)
+            {
+                return DuplicateTypeAction.UseDestinationTypes;
+            }
+        }
+    }
+}
