@@ -4,7 +4,7 @@ using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using MivoDor.Commands;
 using MivoDor.Datas;
-using MivoDor.Datas.FamilyManager;
+using FamilyManager = MivoDor.Datas.FamilyManager;
 using MivoDor.Dialogs;
 using System;
 using System.Collections.Generic;

@@ -5,6 +5,7 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using MivoDor.Datas;
+using View = Autodesk.Revit.DB.View;
 
 namespace MivoDor.Commands
 {

@@ -4,6 +4,7 @@ using MivoDorRenderer;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB;
+using Mesh = MivoDorRenderer.Mesh;
 
 namespace MivoDor.Datas
 {

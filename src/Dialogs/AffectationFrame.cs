@@ -10,6 +10,7 @@ using System.Windows.Forms;
 
 
 using MivoDor.Datas;
+using FamilyManager = MivoDor.Datas.FamilyManager;
 
 namespace MivoDor.Dialogs
 {

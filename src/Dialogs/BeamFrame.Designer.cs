@@ -39,6 +39,7 @@ namespace MivoDor.Dialogs
             this.label_beam_linear_load = new System.Windows.Forms.Label();
             this.checkBox_highlitechilds = new System.Windows.Forms.CheckBox();
             this.button_debug = new System.Windows.Forms.Button();
+            this.button_beam_viewweightdetails = new System.Windows.Forms.Button();
             this.flowLayoutPanel1.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -53,6 +54,7 @@ namespace MivoDor.Dialogs
             this.flowLayoutPanel1.Controls.Add(this.label_linear_load);
             this.flowLayoutPanel1.Controls.Add(this.label_beam_linear_load);
             this.flowLayoutPanel1.Controls.Add(this.checkBox_highlitechilds);
+            this.flowLayoutPanel1.Controls.Add(this.button_beam_viewweightdetails);
             this.flowLayoutPanel1.Controls.Add(this.button_debug);
             this.flowLayoutPanel1.Location = new System.Drawing.Point(3, 3);
             this.flowLayoutPanel1.Name = "flowLayoutPanel1";
@@ -138,6 +140,7 @@ namespace MivoDor.Dialogs
             // checkBox_highlitechilds
             // 
             this.checkBox_highlitechilds.AutoSize = true;
+            this.flowLayoutPanel1.SetFlowBreak(this.checkBox_highlitechilds, true);
             this.checkBox_highlitechilds.Location = new System.Drawing.Point(2, 67);
             this.checkBox_highlitechilds.Margin = new System.Windows.Forms.Padding(2);
             this.checkBox_highlitechilds.Name = "checkBox_highlitechilds";
@@ -149,13 +152,23 @@ namespace MivoDor.Dialogs
             // 
             // button_debug
             // 
-            this.button_debug.Location = new System.Drawing.Point(329, 68);
+            this.button_debug.Location = new System.Drawing.Point(249, 89);
             this.button_debug.Name = "button_debug";
             this.button_debug.Size = new System.Drawing.Size(75, 23);
-            this.button_debug.TabIndex = 9;
+            this.button_debug.TabIndex = 10;
             this.button_debug.Text = "Developper...";
             this.button_debug.UseVisualStyleBackColor = true;
             this.button_debug.Click += new System.EventHandler(this.button_debug_Click);
+            // 
+            // button_beam_viewweightdetails
+            // 
+            this.button_beam_viewweightdetails.Location = new System.Drawing.Point(3, 89);
+            this.button_beam_viewweightdetails.Name = "button_beam_viewweightdetails";
+            this.button_beam_viewweightdetails.Size = new System.Drawing.Size(240, 23);
+            this.button_beam_viewweightdetails.TabIndex = 9;
+            this.button_beam_viewweightdetails.Text = "Voir le détail des éléments supportés...";
+            this.button_beam_viewweightdetails.UseVisualStyleBackColor = true;
+            this.button_beam_viewweightdetails.Click += new System.EventHandler(this.button_beam_viewweightdetails_Click);
             // 
             // BeamFrame
             // 
@@ -184,5 +197,6 @@ namespace MivoDor.Dialogs
         private System.Windows.Forms.Label label_linear_load;
         private System.Windows.Forms.Label label_beam_linear_load;
         private System.Windows.Forms.Button button_debug;
+        private System.Windows.Forms.Button button_beam_viewweightdetails;
     }
 }

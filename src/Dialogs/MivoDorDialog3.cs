@@ -8,6 +8,7 @@ using System.Linq;
 using System.Windows.Forms;
 
 using MivoDor.Datas;
+using FamilyManager = MivoDor.Datas.FamilyManager;
 using System.Runtime.InteropServices;
 using Autodesk.Revit.DB;
 using System.IO.Pipes;
