@@ -84,7 +84,7 @@ namespace MivoDor.Dialogs
                         StructuralBeamInfo sbi = inSei as StructuralBeamInfo;
                         foreach (StructuralBeamInfo.FloorLoad fl in sbi.FloorLoads)
                         {
-                            if (fl.FloorId == fi.RevitFloor.Id.IntegerValue)
+                            if (fl.FloorId == fi.RevitFloor.Id.IntegerValue && fl.SLI != null)
                             {
                                 // Reusing the string is harmless here: the floor node has already
                                 // been added with its own label.

@@ -140,7 +140,6 @@ namespace MivoDor.Dialogs
             // checkBox_highlitechilds
             // 
             this.checkBox_highlitechilds.AutoSize = true;
-            this.flowLayoutPanel1.SetFlowBreak(this.checkBox_highlitechilds, true);
             this.checkBox_highlitechilds.Location = new System.Drawing.Point(2, 67);
             this.checkBox_highlitechilds.Margin = new System.Windows.Forms.Padding(2);
             this.checkBox_highlitechilds.Name = "checkBox_highlitechilds";
@@ -152,10 +151,10 @@ namespace MivoDor.Dialogs
             // 
             // button_debug
             // 
-            this.button_debug.Location = new System.Drawing.Point(249, 89);
+            this.button_debug.Location = new System.Drawing.Point(329, 68);
             this.button_debug.Name = "button_debug";
             this.button_debug.Size = new System.Drawing.Size(75, 23);
-            this.button_debug.TabIndex = 10;
+            this.button_debug.TabIndex = 9;
             this.button_debug.Text = "Developper...";
             this.button_debug.UseVisualStyleBackColor = true;
             this.button_debug.Click += new System.EventHandler(this.button_debug_Click);
@@ -165,7 +164,7 @@ namespace MivoDor.Dialogs
             this.button_beam_viewweightdetails.Location = new System.Drawing.Point(3, 89);
             this.button_beam_viewweightdetails.Name = "button_beam_viewweightdetails";
             this.button_beam_viewweightdetails.Size = new System.Drawing.Size(240, 23);
-            this.button_beam_viewweightdetails.TabIndex = 9;
+            this.button_beam_viewweightdetails.TabIndex = 10;
             this.button_beam_viewweightdetails.Text = "Voir le détail des éléments supportés...";
             this.button_beam_viewweightdetails.UseVisualStyleBackColor = true;
             this.button_beam_viewweightdetails.Click += new System.EventHandler(this.button_beam_viewweightdetails_Click);

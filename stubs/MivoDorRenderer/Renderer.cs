@@ -286,6 +286,11 @@ namespace MivoDorRenderer
 
         static int Channel(double c)
         {
+            // A colour computed from an empty range (0/0) is NaN, which a GPU takes as 0.
+            if (double.IsNaN(c))
+            {
+                return 0;
+            }
             return (int)Math.Round(255 * Math.Max(0.0, Math.Min(1.0, c)));
         }
 

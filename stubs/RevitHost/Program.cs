@@ -83,6 +83,13 @@ namespace RevitHost
                 Console.Error.WriteLine("RevitHost: " + e.Details);
                 MessageBox.Show(form, e.Text, e.Title, MessageBoxButtons.OK, MessageBoxIcon.Error);
             };
+            // An exception thrown by an add-in's window outside Execute (an event handler of its
+            // dialog) is reported and the windows go on, as in Revit; Mono's default would print
+            // it and end the whole program.
+            System.Windows.Forms.Application.ThreadException += delegate (object sender, System.Threading.ThreadExceptionEventArgs e)
+            {
+                host.Report("Revit encountered a " + e.Exception.GetType().FullName + ": " + e.Exception.Message, e.Exception.ToString());
+            };
 
             try
             {

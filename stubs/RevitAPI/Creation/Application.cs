@@ -21,34 +21,14 @@ namespace Autodesk.Revit.Creation
             return new InstanceBinding(categorySet);
         }
 
-        public InstanceBinding NewInstanceBinding()
-        {
-            return new InstanceBinding();
-        }
-
         public TypeBinding NewTypeBinding(CategorySet categorySet)
         {
             return new TypeBinding(categorySet);
         }
 
-        public TypeBinding NewTypeBinding()
-        {
-            return new TypeBinding();
-        }
-
         public Options NewGeometryOptions()
         {
             return new Options();
-        }
-
-        public ElementSet NewElementSet()
-        {
-            return new ElementSet();
-        }
-
-        public XYZ NewXYZ(double x, double y, double z)
-        {
-            return new XYZ(x, y, z);
         }
     }
 }

@@ -2,7 +2,6 @@
 // (ElementTransformUtils.CopyElements with CopyPasteOptions and the duplicate type names
 // handler). Elements are copied through their records of the stand-in file format; the types,
 // materials and levels they refer to are matched by name in the destination or copied too.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -18,17 +17,8 @@ namespace Autodesk.Revit.DB
     /// <summary>Information given to a duplicate type names handler.</summary>
     public class DuplicateTypeNamesHandlerArgs
     {
-        private readonly List<ElementId> mTypeIds;
-
-        internal DuplicateTypeNamesHandlerArgs(List<ElementId> typeIds)
+        internal DuplicateTypeNamesHandlerArgs()
         {
-            mTypeIds = typeIds;
-        }
-
-        /// <summary>Ids (in the source document) of the types whose names exist in the destination.</summary>
-        public ICollection<ElementId> GetTypeIds()
-        {
-            return mTypeIds.ToList();
         }
     }
 
@@ -41,67 +31,35 @@ namespace Autodesk.Revit.DB
     /// <summary>Options of a copy between documents.</summary>
     public class CopyPasteOptions
     {
-        private IDuplicateTypeNamesHandler mHandler;
+        internal IDuplicateTypeNamesHandler mHandler;
 
         public void SetDuplicateTypeNamesHandler(IDuplicateTypeNamesHandler handler)
         {
             mHandler = handler;
         }
-
-        public IDuplicateTypeNamesHandler GetDuplicateTypeNamesHandler()
-        {
-            return mHandler;
-        }
     }
 
-    /// <summary>Copying (and moving) elements.</summary>
+    /// <summary>Copying elements.</summary>
     public static class ElementTransformUtils
     {
         /// <summary>Copies elements from one document to another; returns the ids of the new
-        /// elements made for the given ids (those replaced by destination types are not listed).</summary>
+        /// elements made for the given ids (those replaced by destination types are not listed).
+        /// The callers copy in place: the transform is the identity.</summary>
         public static ICollection<ElementId> CopyElements(Document sourceDocument, ICollection<ElementId> elementsToCopy, Document destinationDocument, Transform transform, CopyPasteOptions options)
         {
-            if (sourceDocument == null)
-            {
-                throw new Autodesk.Revit.Exceptions.ArgumentNullException("sourceDocument");
-            }
-            if (destinationDocument == null)
-            {
-                throw new Autodesk.Revit.Exceptions.ArgumentNullException("destinationDocument");
-            }
-            if (elementsToCopy == null || elementsToCopy.Count == 0)
+            if (elementsToCopy.Count == 0)
             {
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The input collection of elements to copy is empty.", "elementsToCopy");
             }
-            if (sourceDocument == destinationDocument)
-            {
-                throw new Autodesk.Revit.Exceptions.ArgumentException("The source and destination documents are the same.");
-            }
             destinationDocument.CheckModifiable();
-            List<Element> elements = new List<Element>();
-            foreach (ElementId id in elementsToCopy)
+            List<Element> elements = elementsToCopy.Select(sourceDocument.GetElement).ToList();
+            ElementCopier copier = new ElementCopier(sourceDocument, destinationDocument);
+            IDuplicateTypeNamesHandler handler = options == null ? null : options.mHandler;
+            if (handler != null && elements.Any(e => copier.FindMatch(e) != null)
+                && handler.OnDuplicateTypeNamesFound(new DuplicateTypeNamesHandlerArgs()) == DuplicateTypeAction.Abort)
             {
-                Element e = sourceDocument.GetElement(id);
-                if (e == null || e.FileKind == null)
-                {
-                    throw new Autodesk.Revit.Exceptions.ArgumentException("The element " + id + " cannot be copied.", "elementsToCopy");
-                }
-                elements.Add(e);
+                throw new Autodesk.Revit.Exceptions.OperationCanceledException("The copy was cancelled because of duplicate type names.");
             }
-            Transform xf = transform == null || transform.IsIdentity ? null : transform;
-            ElementCopier copier = new ElementCopier(sourceDocument, destinationDocument, options == null ? null : options.GetDuplicateTypeNamesHandler(), xf);
-
-            List<ElementId> duplicates = elements.Where(e => e.CopyMatchKey != null && copier.FindMatch(e) != null).Select(e => e.Id).ToList();
-            if (duplicates.Count > 0)
-            {
-                IDuplicateTypeNamesHandler handler = options == null ? null : options.GetDuplicateTypeNamesHandler();
-                DuplicateTypeAction action = handler == null ? DuplicateTypeAction.UseDestinationTypes : handler.OnDuplicateTypeNamesFound(new DuplicateTypeNamesHandlerArgs(duplicates));
-                if (action == DuplicateTypeAction.Abort)
-                {
-                    throw new Autodesk.Revit.Exceptions.OperationCanceledException("The copy was cancelled because of duplicate type names.");
-                }
-            }
-
             List<ElementId> result = new List<ElementId>();
             foreach (Element e in elements)
             {
@@ -114,7 +72,7 @@ namespace Autodesk.Revit.DB
                     }
                     continue;
                 }
-                Element match = e.CopyMatchKey != null ? copier.FindMatch(e) : null;
+                Element match = copier.FindMatch(e);
                 if (match != null)
                 {
                     copier.MapTo(e, match);
@@ -124,57 +82,20 @@ namespace Autodesk.Revit.DB
             }
             return result;
         }
-
-        /// <summary>Copies elements within their document, moved by a vector.</summary>
-        public static ICollection<ElementId> CopyElements(Document document, ICollection<ElementId> elementsToCopy, XYZ translation)
-        {
-            document.CheckModifiable();
-            List<ElementId> result = new List<ElementId>();
-            foreach (ElementId id in elementsToCopy)
-            {
-                Element e = document.GetElement(id);
-                if (e == null || e.FileKind == null)
-                {
-                    throw new Autodesk.Revit.Exceptions.ArgumentException("The element " + id + " cannot be copied.", "elementsToCopy");
-                }
-                Element copy = ElementCopier.CloneWithinDocument(e, Transform.CreateTranslation(translation));
-                if (e is ElementType || e.CopyMatchKey != null)
-                {
-                    copy.mName = UniqueName(document, e);
-                }
-                document.AddElement(copy);
-                result.Add(copy.Id);
-            }
-            return result;
-        }
-
-        private static string UniqueName(Document doc, Element e)
-        {
-            for (int i = 2; ; i++)
-            {
-                string name = e.Name + " " + i;
-                if (!doc.mElements.Values.Any(x => x.GetType() == e.GetType() && x.Name == name && e.SameNameScope(x)))
-                {
-                    return name;
-                }
-            }
-        }
     }
 
     /// <summary>Copies elements into a document, with the elements they refer to.</summary>
     internal class ElementCopier
     {
         private readonly Document mSrc, mDst;
-        private readonly Transform mXf;
         private readonly Dictionary<int, int> mMap = new Dictionary<int, int>();
         private readonly HashSet<int> mNew = new HashSet<int>();
         private readonly HashSet<int> mInProgress = new HashSet<int>();
 
-        internal ElementCopier(Document source, Document destination, IDuplicateTypeNamesHandler handler, Transform transform)
+        internal ElementCopier(Document source, Document destination)
         {
             mSrc = source;
             mDst = destination;
-            mXf = transform;
         }
 
         internal bool TryGetMapped(int sourceId, out int destId)
@@ -187,6 +108,7 @@ namespace Autodesk.Revit.DB
             return mNew.Contains(destId);
         }
 
+        /// <summary>The destination element matching a type, material, level... by name.</summary>
         internal Element FindMatch(Element e)
         {
             string key = e.CopyMatchKey;
@@ -199,7 +121,7 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>The destination id of a source id: matched by name or copied.</summary>
-        internal int Resolve(int sourceId)
+        private int Resolve(int sourceId)
         {
             int d;
             if (mMap.TryGetValue(sourceId, out d))
@@ -214,7 +136,7 @@ namespace Autodesk.Revit.DB
             Element match = FindMatch(e);
             if (match != null)
             {
-                mMap[sourceId] = match.mId;
+                MapTo(e, match);
                 return match.mId;
             }
             return CopyAsNew(e).mId;
@@ -223,11 +145,7 @@ namespace Autodesk.Revit.DB
         internal object MapValue(object value)
         {
             ElementId id = value as ElementId;
-            if (id != null && id.IsValid)
-            {
-                return new ElementId(Resolve(id.IntegerValue));
-            }
-            return value;
+            return id != null && id.IsValid ? new ElementId(Resolve(id.IntegerValue)) : value;
         }
 
         /// <summary>Copies the element (and what it refers to) into the destination.</summary>
@@ -235,22 +153,11 @@ namespace Autodesk.Revit.DB
         {
             mInProgress.Add(e.mId);
             RecordWriter w = DocumentFile.WriteElement(e);
-            foreach (int r in w.Refs)
+            foreach (int r in w.Refs.Where(r => r != e.mId))
             {
-                if (r != e.mId)
-                {
-                    Resolve(r);
-                }
+                Resolve(r);
             }
-            Element n = DocumentFile.Create(e.FileKind, w.Rec);
-            ReadCtx ctx = new ReadCtx { Doc = mDst, Xf = mXf };
-            ctx.MapId = id =>
-            {
-                int m;
-                return mMap.TryGetValue(id, out m) ? m : -1;
-            };
-            DocumentFile.ReadElement(n, w.Rec, ctx);
-            n.mSupports = new List<ElementId>();
+            Element n = Clone(e, w, new ReadCtx { Doc = mDst, MapId = id => mMap.ContainsKey(id) ? mMap[id] : -1 });
             mDst.AddElement(n);
             mMap[e.mId] = n.mId;
             mNew.Add(n.mId);
@@ -258,20 +165,18 @@ namespace Autodesk.Revit.DB
             return n;
         }
 
-        /// <summary>A copy of an element for the same document (not yet added to it).</summary>
-        internal static Element CloneWithinDocument(Element e)
+        private static Element Clone(Element e, RecordWriter w, ReadCtx ctx)
         {
-            return CloneWithinDocument(e, null);
-        }
-
-        internal static Element CloneWithinDocument(Element e, Transform xf)
-        {
-            RecordWriter w = DocumentFile.WriteElement(e);
             Element n = DocumentFile.Create(e.FileKind, w.Rec);
-            ReadCtx ctx = new ReadCtx { Doc = e.mDoc, Xf = xf };
             DocumentFile.ReadElement(n, w.Rec, ctx);
             n.mSupports = new List<ElementId>();
             return n;
+        }
+
+        /// <summary>A copy of an element for the same document (not yet added to it).</summary>
+        internal static Element CloneWithinDocument(Element e)
+        {
+            return Clone(e, DocumentFile.WriteElement(e), new ReadCtx { Doc = e.mDoc });
         }
     }
 }

@@ -9,7 +9,7 @@ using Autodesk.Revit.DB.Structure;
 namespace Autodesk.Revit.DB
 {
     /// <summary>Base class of everything a document holds.</summary>
-    public class Element : IDisposable
+    public class Element
     {
         internal Document mDoc;
         internal int mId = -1;
@@ -20,126 +20,40 @@ namespace Autodesk.Revit.DB
         /// <summary>Definitions known only to this element (Param lines without a family or
         /// binding definition).</summary>
         internal Dictionary<string, ParamDef> mOwnDefs = new Dictionary<string, ParamDef>();
-        internal bool mDeleted;
+        internal ElementId mAnalyticalId = ElementId.InvalidElementId;
+        /// <summary>Physical elements that support this one (file key Supports).</summary>
+        internal List<ElementId> mSupports = new List<ElementId>();
 
         internal Element()
         {
         }
 
-        public Document Document
-        {
-            get { return mDoc; }
-        }
+        public Document Document { get { return mDoc; } }
 
-        public ElementId Id
-        {
-            get { return new ElementId(mId); }
-        }
+        public ElementId Id { get { return new ElementId(mId); } }
 
-        public bool IsValidObject
-        {
-            get { return !mDeleted && mDoc != null && mDoc.IsValidObject; }
-        }
-
-        /// <summary>The element's name; types, materials, levels, views and filters may be
-        /// renamed (names of types are unique within their class).</summary>
-        public virtual string Name
-        {
-            get { return mName; }
-            set
-            {
-                if (string.IsNullOrEmpty(value))
-                {
-                    throw new Autodesk.Revit.Exceptions.ArgumentException("The name cannot be empty.");
-                }
-                if (value == mName)
-                {
-                    return;
-                }
-                if (NameIsUniquePerClass && mDoc.mElements.Values.Any(e => e != this && e.GetType() == GetType() && e.Name == value && SameNameScope(e)))
-                {
-                    throw new Autodesk.Revit.Exceptions.ArgumentException("The name \"" + value + "\" is already in use.");
-                }
-                string old = mName;
-                Modify(() => mName = old, "SYMBOL_NAME_PARAM", false);
-                mName = value;
-            }
-        }
-
-        internal virtual bool NameIsUniquePerClass
-        {
-            get { return false; }
-        }
-
-        internal virtual bool SameNameScope(Element other)
-        {
-            return true;
-        }
+        public virtual string Name { get { return mName; } }
 
         public Category Category
         {
-            get
-            {
-                BuiltInCategory bic = CategoryValue;
-                return (bic == BuiltInCategory.INVALID || mDoc == null) ? null : Category.GetCategory(mDoc, bic);
-            }
+            get { return CategoryValue == BuiltInCategory.INVALID ? null : new Category(CategoryValue); }
         }
 
-        internal virtual BuiltInCategory CategoryValue
-        {
-            get { return mCategory; }
-        }
+        internal virtual BuiltInCategory CategoryValue { get { return mCategory; } }
 
-        public virtual Location Location
-        {
-            get { return null; }
-        }
+        public virtual Location Location { get { return null; } }
 
-        public virtual ElementId LevelId
-        {
-            get { return ElementId.InvalidElementId; }
-        }
+        public virtual ElementId LevelId { get { return ElementId.InvalidElementId; } }
 
         public virtual ElementId GetTypeId()
         {
             return ElementId.InvalidElementId;
         }
 
-        public bool CanHaveTypeAssigned()
-        {
-            return !(this is ElementType) && GetTypeId().IsValid;
-        }
-
-        /// <summary>Changes the element's type (the type must suit the element).</summary>
-        public virtual ElementId ChangeTypeId(ElementId typeId)
-        {
-            throw new Autodesk.Revit.Exceptions.InvalidOperationException("This element cannot have a type assigned.");
-        }
-
-        public static ICollection<ElementId> ChangeTypeId(Document document, ICollection<ElementId> elementIds, ElementId typeId)
-        {
-            List<ElementId> result = new List<ElementId>();
-            foreach (ElementId id in elementIds)
-            {
-                Element e = document.GetElement(id);
-                if (e != null)
-                {
-                    result.Add(e.ChangeTypeId(typeId));
-                }
-            }
-            return result;
-        }
-
-        #region Parameters
         /// <summary>Every parameter the element has.</summary>
         public ParameterSet Parameters
         {
             get { return new ParameterSet(AllDefs().Select(d => new Parameter(this, d)).ToList()); }
-        }
-
-        public IList<Parameter> GetOrderedParameters()
-        {
-            return AllDefs().Select(d => new Parameter(this, d)).ToList();
         }
 
         /// <summary>The first parameter whose definition has this name.</summary>
@@ -149,31 +63,9 @@ namespace Autodesk.Revit.DB
             return def == null ? null : new Parameter(this, def);
         }
 
-        public IList<Parameter> GetParameters(string name)
-        {
-            return AllDefs().Where(d => d.Name == name).Select(d => new Parameter(this, d)).ToList();
-        }
-
         public Parameter get_Parameter(BuiltInParameter parameterId)
         {
-            string key = ParamDef.KeyOf(parameterId);
-            ParamDef def = AllDefs().FirstOrDefault(d => d.Key == key);
-            return def == null ? null : new Parameter(this, def);
-        }
-
-        public Parameter get_Parameter(Guid guid)
-        {
-            ParamDef def = AllDefs().FirstOrDefault(d => d.Guid == guid && guid != Guid.Empty);
-            return def == null ? null : new Parameter(this, def);
-        }
-
-        public Parameter get_Parameter(Definition definition)
-        {
-            if (definition == null)
-            {
-                throw new Autodesk.Revit.Exceptions.ArgumentNullException("definition");
-            }
-            ParamDef def = AllDefs().FirstOrDefault(d => d.Key == definition.Def.Key);
+            ParamDef def = FindDef(parameterId.ToString());
             return def == null ? null : new Parameter(this, def);
         }
 
@@ -182,18 +74,14 @@ namespace Autodesk.Revit.DB
         internal IEnumerable<ParamDef> AllDefs()
         {
             HashSet<string> seen = new HashSet<string>();
-            foreach (ParamDef d in BuiltInDefs().Concat(FamilyDefs()).Concat(BoundDefs()).Concat(mOwnDefs.Values))
-            {
-                if (seen.Add(d.Key))
-                {
-                    yield return d;
-                }
-            }
+            bool isType = this is ElementType;
+            IEnumerable<ParamDef> bound = mDoc.mBindings.mEntries.Where(en => en.Def.IsInstance != isType && en.Categories.Contains((int)CategoryValue)).Select(en => en.Def);
+            return BuiltInDefs().Select(ParamDef.Get).Concat(FamilyDefs()).Concat(bound).Concat(mOwnDefs.Values).Where(d => seen.Add(d.Key));
         }
 
-        internal virtual IEnumerable<ParamDef> BuiltInDefs()
+        internal virtual IEnumerable<BuiltInParameter> BuiltInDefs()
         {
-            return Enumerable.Empty<ParamDef>();
+            return Enumerable.Empty<BuiltInParameter>();
         }
 
         internal virtual IEnumerable<ParamDef> FamilyDefs()
@@ -201,48 +89,14 @@ namespace Autodesk.Revit.DB
             return Enumerable.Empty<ParamDef>();
         }
 
-        internal IEnumerable<ParamDef> BoundDefs()
-        {
-            if (mDoc == null || CategoryValue == BuiltInCategory.INVALID)
-            {
-                return Enumerable.Empty<ParamDef>();
-            }
-            bool isType = this is ElementType;
-            int cat = (int)CategoryValue;
-            return mDoc.mBindings.mEntries.Where(en => en.Def.IsInstance != isType && en.Categories.Contains(cat)).Select(en => en.Def);
-        }
-
         internal ParamDef FindDef(string key)
         {
             return AllDefs().FirstOrDefault(d => d.Key == key);
         }
 
-        /// <summary>Values computed from the element's state rather than stored.</summary>
-        internal virtual bool TryGetComputed(string key, out object value)
-        {
-            value = null;
-            return false;
-        }
-
-        /// <summary>Sets a computed value; false when the key is not a computed one.</summary>
-        internal virtual bool TrySetComputed(string key, object value)
-        {
-            return false;
-        }
-
-        /// <summary>Keys whose change moves or reshapes the element.</summary>
-        internal virtual bool IsGeometryKey(string key)
-        {
-            return false;
-        }
-
-        internal object GetValue(string key)
+        internal virtual object GetValue(string key)
         {
             object v;
-            if (TryGetComputed(key, out v))
-            {
-                return v;
-            }
             mValues.TryGetValue(key, out v);
             return v;
         }
@@ -258,13 +112,9 @@ namespace Autodesk.Revit.DB
             return v is double ? (double)v : fallback;
         }
 
-        /// <summary>Stores a value inside the open transaction (logged for undo and updaters).</summary>
+        /// <summary>Stores a value inside the open transaction.</summary>
         internal void SetValue(string key, object value)
         {
-            if (TrySetComputed(key, value))
-            {
-                return;
-            }
             object old;
             bool had = mValues.TryGetValue(key, out old);
             Modify(() =>
@@ -277,32 +127,23 @@ namespace Autodesk.Revit.DB
                 {
                     mValues.Remove(key);
                 }
-            }, key, IsGeometryKey(key));
+            });
             mValues[key] = value;
         }
-        #endregion
 
-        /// <summary>Checks that the document may be changed, logs the undo action and notes the
+        /// <summary>Checks that the document may be changed and logs the undo action and the
         /// change for updaters; the caller then makes the change.</summary>
-        internal void Modify(Action undo, string key, bool geometry)
+        internal void Modify(Action undo)
         {
-            if (mDoc == null)
+            if (mDoc != null)
             {
-                return;
+                mDoc.Modify(mId, undo);
             }
-            mDoc.CheckModifiable();
-            mDoc.RecordUndo(undo);
-            mDoc.NoteModified(mId, key, geometry);
         }
 
-        #region Geometry and analytical model
         /// <summary>The element's geometry (stand-in solids built from its data).</summary>
         public GeometryElement get_Geometry(Options options)
         {
-            if (options == null)
-            {
-                throw new Autodesk.Revit.Exceptions.ArgumentNullException("options");
-            }
             IList<GeometryObject> objects = BuildGeometry();
             return objects == null ? null : new GeometryElement(objects);
         }
@@ -312,27 +153,10 @@ namespace Autodesk.Revit.DB
             return null;
         }
 
-        public BoundingBoxXYZ get_BoundingBox(View view)
-        {
-            IList<GeometryObject> objects = BuildGeometry();
-            if (objects == null || objects.Count == 0)
-            {
-                return null;
-            }
-            List<XYZ> points = new List<XYZ>();
-            foreach (GeometryObject o in objects)
-            {
-                points.AddRange(o.BoundingPoints());
-            }
-            return points.Count == 0 ? null : BoundingBoxXYZ.Around(points);
-        }
-
-        internal ElementId mAnalyticalId = ElementId.InvalidElementId;
-
         /// <summary>The element's analytical model, or null when it has none.</summary>
         public AnalyticalModel GetAnalyticalModel()
         {
-            return mDoc == null ? null : mDoc.GetElement(mAnalyticalId) as AnalyticalModel;
+            return mDoc.GetElement(mAnalyticalId) as AnalyticalModel;
         }
 
         /// <summary>Makes the analytical model element of a structural element (after reading
@@ -342,48 +166,23 @@ namespace Autodesk.Revit.DB
             return null;
         }
 
-        /// <summary>Physical elements that support this one (file key Supports).</summary>
-        internal List<ElementId> mSupports = new List<ElementId>();
-        #endregion
-
-        #region Change types (for updater triggers)
         public static ChangeType GetChangeTypeAny()
         {
-            return ChangeType.Make(ChangeType.Kind.Any, null);
+            return new ChangeType(ChangeType.Kind.Any);
         }
 
         public static ChangeType GetChangeTypeElementAddition()
         {
-            return ChangeType.Make(ChangeType.Kind.Addition, null);
+            return new ChangeType(ChangeType.Kind.Addition);
         }
 
         public static ChangeType GetChangeTypeElementDeletion()
         {
-            return ChangeType.Make(ChangeType.Kind.Deletion, null);
+            return new ChangeType(ChangeType.Kind.Deletion);
         }
 
-        public static ChangeType GetChangeTypeGeometry()
-        {
-            return ChangeType.Make(ChangeType.Kind.Geometry, null);
-        }
-
-        public static ChangeType GetChangeTypeParameter(ElementId parameterId)
-        {
-            return ChangeType.Make(ChangeType.Kind.Parameter, parameterId);
-        }
-
-        public static ChangeType GetChangeTypeParameter(Parameter parameter)
-        {
-            return ChangeType.Make(ChangeType.Kind.Parameter, parameter.Id);
-        }
-        #endregion
-
-        #region File and copy support
         /// <summary>The Kind of the element in the stand-in file format (null: not written).</summary>
-        internal virtual string FileKind
-        {
-            get { return null; }
-        }
+        internal virtual string FileKind { get { return null; } }
 
         /// <summary>Reads the element's keys (Param lines are read by the caller).</summary>
         internal virtual void Read(Record record, ReadCtx ctx)
@@ -401,35 +200,17 @@ namespace Autodesk.Revit.DB
             return Enumerable.Empty<string>();
         }
 
-        /// <summary>Checks, once a file is read, that the element's references are valid
-        /// (throws FormatException).</summary>
-        internal virtual void CheckReferences()
+        /// <summary>Reads the id of a key into a parameter value (InvalidElementId when absent).</summary>
+        internal void ReadId(Record r, ReadCtx c, string key, string param)
         {
-        }
-
-        internal void CheckRef<T>(ElementId id, string what, bool allowInvalid) where T : Element
-        {
-            if ((allowInvalid && !id.IsValid))
-            {
-                return;
-            }
-            if (!(mDoc.GetElement(id) is T))
-            {
-                throw new FormatException(what + " " + id + " is not a " + typeof(T).Name);
-            }
+            string s = r.Get(key);
+            mValues[param] = s == null ? ElementId.InvalidElementId : c.Id(s);
         }
 
         internal void ReadSupports(Record r, ReadCtx c)
         {
-            mSupports = new List<ElementId>();
             string s = r.Get("Supports");
-            if (s != null)
-            {
-                foreach (string part in s.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
-                {
-                    mSupports.Add(c.Id(part));
-                }
-            }
+            mSupports = s == null ? new List<ElementId>() : s.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(c.Id).ToList();
         }
 
         internal void WriteSupports(RecordWriter w)
@@ -438,31 +219,15 @@ namespace Autodesk.Revit.DB
             if (valid.Count > 0)
             {
                 // Not noted as references: copying an element does not copy its supports.
-                w.Add("Supports", string.Join(", ", valid.Select(id => id.IntegerValue.ToString(System.Globalization.CultureInfo.InvariantCulture))));
+                w.Add("Supports", string.Join(", ", valid));
             }
-        }
-
-        /// <summary>True when deleting the other element deletes this one.</summary>
-        internal virtual bool DependsOn(Element other)
-        {
-            return false;
         }
 
         /// <summary>Key by which a copied element is matched to an existing one of the destination
         /// (types, materials, levels...), or null when it is always copied.</summary>
         internal virtual string CopyMatchKey
         {
-            get { return null; }
-        }
-        #endregion
-
-        public void Dispose()
-        {
-        }
-
-        public override string ToString()
-        {
-            return GetType().Name + " " + mId + " " + mName;
+            get { return this is ElementType || this is Level || this is Material || this is PropertySetElement || this is Family || this is ParameterFilterElement ? FileKind + ":" + mName : null; }
         }
     }
 
@@ -473,129 +238,43 @@ namespace Autodesk.Revit.DB
         {
         }
 
-        public virtual string FamilyName
-        {
-            get { return ""; }
-        }
+        public virtual string FamilyName { get { return ""; } }
 
-        internal override bool NameIsUniquePerClass
-        {
-            get { return true; }
-        }
-
-        public bool CanBeDeleted
-        {
-            get { return true; }
-        }
-
-        /// <summary>A copy of the type under a new (unique) name.</summary>
+        /// <summary>A copy of the type under a new name.</summary>
         public virtual ElementType Duplicate(string name)
         {
-            if (string.IsNullOrEmpty(name))
-            {
-                throw new Autodesk.Revit.Exceptions.ArgumentException("The name cannot be empty.");
-            }
-            if (mDoc.mElements.Values.Any(e => e.GetType() == GetType() && e.Name == name && SameNameScope(e)))
-            {
-                throw new Autodesk.Revit.Exceptions.ArgumentException("The name \"" + name + "\" is already in use.");
-            }
             ElementType copy = (ElementType)ElementCopier.CloneWithinDocument(this);
             copy.mName = name;
             mDoc.AddElement(copy);
             return copy;
         }
 
-        internal override IEnumerable<ParamDef> BuiltInDefs()
+        internal override IEnumerable<BuiltInParameter> BuiltInDefs()
         {
-            yield return ParamDef.Get(BuiltInParameter.ALL_MODEL_TYPE_COMMENTS);
-            yield return ParamDef.Get(BuiltInParameter.ALL_MODEL_DESCRIPTION);
-            yield return ParamDef.Get(BuiltInParameter.SYMBOL_NAME_PARAM);
-            yield return ParamDef.Get(BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM);
-        }
-
-        internal override bool TryGetComputed(string key, out object value)
-        {
-            if (key == "SYMBOL_NAME_PARAM")
-            {
-                value = Name;
-                return true;
-            }
-            if (key == "SYMBOL_FAMILY_NAME_PARAM")
-            {
-                value = FamilyName;
-                return true;
-            }
-            return base.TryGetComputed(key, out value);
+            yield return BuiltInParameter.ALL_MODEL_TYPE_COMMENTS;
         }
     }
 
     /// <summary>Where an element is.</summary>
     public class Location
     {
-        internal Element mOwner;
-
-        internal Location(Element owner)
-        {
-            mOwner = owner;
-        }
     }
 
     /// <summary>A location along a curve (beams, walls).</summary>
     public class LocationCurve : Location
     {
-        internal LocationCurve(Element owner) : base(owner)
+        private readonly Curve mCurve;
+
+        internal LocationCurve(Curve curve)
         {
+            mCurve = curve;
         }
 
-        public Curve Curve
-        {
-            get { return ((ICurveLocated)mOwner).GetLocationCurve(); }
-            set
-            {
-                if (value == null)
-                {
-                    throw new Autodesk.Revit.Exceptions.ArgumentNullException("value");
-                }
-                ((ICurveLocated)mOwner).SetLocationCurve(value);
-            }
-        }
+        public Curve Curve { get { return mCurve; } }
     }
 
     /// <summary>A location at a point (columns).</summary>
     public class LocationPoint : Location
     {
-        internal LocationPoint(Element owner) : base(owner)
-        {
-        }
-
-        public XYZ Point
-        {
-            get { return ((IPointLocated)mOwner).GetLocationPoint(); }
-            set
-            {
-                if (value == null)
-                {
-                    throw new Autodesk.Revit.Exceptions.ArgumentNullException("value");
-                }
-                ((IPointLocated)mOwner).SetLocationPoint(value);
-            }
-        }
-
-        public double Rotation
-        {
-            get { return 0; }
-        }
-    }
-
-    internal interface ICurveLocated
-    {
-        Curve GetLocationCurve();
-        void SetLocationCurve(Curve curve);
-    }
-
-    internal interface IPointLocated
-    {
-        XYZ GetLocationPoint();
-        void SetLocationPoint(XYZ point);
     }
 }

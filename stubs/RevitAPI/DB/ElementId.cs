@@ -3,13 +3,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
     /// <summary>Identifies an element in a document (built-in categories and parameters use their
     /// negative enum values).</summary>
-    public class ElementId : IComparable<ElementId>, IEquatable<ElementId>
+    public class ElementId : IComparable<ElementId>
     {
         private readonly int mValue;
 
@@ -18,45 +17,30 @@ namespace Autodesk.Revit.DB
             mValue = id;
         }
 
-        public ElementId(BuiltInCategory category)
+        public ElementId(BuiltInCategory category) : this((int)category)
         {
-            mValue = (int)category;
         }
 
-        public ElementId(BuiltInParameter parameter)
+        public ElementId(BuiltInParameter parameter) : this((int)parameter)
         {
-            mValue = (int)parameter;
         }
 
         /// <summary>The id of no element (-1).</summary>
-        public static ElementId InvalidElementId
-        {
-            get { return new ElementId(-1); }
-        }
+        public static ElementId InvalidElementId { get { return new ElementId(-1); } }
 
-        public int IntegerValue
-        {
-            get { return mValue; }
-        }
+        public int IntegerValue { get { return mValue; } }
 
-        public int Compare(ElementId id)
-        {
-            return CompareTo(id);
-        }
+        internal bool IsValid { get { return mValue != -1; } }
 
         public int CompareTo(ElementId other)
         {
-            return ReferenceEquals(other, null) ? 1 : mValue.CompareTo(other.mValue);
-        }
-
-        public bool Equals(ElementId other)
-        {
-            return !ReferenceEquals(other, null) && other.mValue == mValue;
+            return mValue.CompareTo(other.mValue);
         }
 
         public override bool Equals(object obj)
         {
-            return Equals(obj as ElementId);
+            ElementId o = obj as ElementId;
+            return !ReferenceEquals(o, null) && o.mValue == mValue;
         }
 
         public override int GetHashCode()
@@ -71,39 +55,20 @@ namespace Autodesk.Revit.DB
 
         public static bool operator ==(ElementId a, ElementId b)
         {
-            if (ReferenceEquals(a, null))
-            {
-                return ReferenceEquals(b, null);
-            }
-            return a.Equals(b);
+            return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b);
         }
 
         public static bool operator !=(ElementId a, ElementId b)
         {
             return !(a == b);
         }
-
-        public static bool operator <(ElementId a, ElementId b)
-        {
-            return a.CompareTo(b) < 0;
-        }
-
-        public static bool operator >(ElementId a, ElementId b)
-        {
-            return a.CompareTo(b) > 0;
-        }
-
-        internal bool IsValid
-        {
-            get { return mValue != -1; }
-        }
     }
 
     /// <summary>An RGB colour.</summary>
     public class Color
     {
-        private byte mRed, mGreen, mBlue;
-        private bool mValid;
+        private readonly byte mRed, mGreen, mBlue;
+        private readonly bool mValid;
 
         public Color(byte red, byte green, byte blue)
         {
@@ -118,70 +83,15 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>A colour that is not valid (no colour set).</summary>
-        public static Color InvalidColorValue
-        {
-            get { return new Color(); }
-        }
+        public static Color InvalidColorValue { get { return new Color(); } }
 
-        public bool IsValid
-        {
-            get { return mValid; }
-        }
+        public bool IsValid { get { return mValid; } }
 
-        public byte Red
-        {
-            get { CheckValid(); return mRed; }
-            set { mRed = value; mValid = true; }
-        }
+        public byte Red { get { return mRed; } }
 
-        public byte Green
-        {
-            get { CheckValid(); return mGreen; }
-            set { mGreen = value; mValid = true; }
-        }
+        public byte Green { get { return mGreen; } }
 
-        public byte Blue
-        {
-            get { CheckValid(); return mBlue; }
-            set { mBlue = value; mValid = true; }
-        }
-
-        private void CheckValid()
-        {
-            if (!mValid)
-            {
-                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The color value is not valid.");
-            }
-        }
-
-        internal Color Copy()
-        {
-            Color c = new Color();
-            c.mRed = mRed;
-            c.mGreen = mGreen;
-            c.mBlue = mBlue;
-            c.mValid = mValid;
-            return c;
-        }
-
-        public override bool Equals(object obj)
-        {
-            Color c = obj as Color;
-            if (c == null)
-            {
-                return false;
-            }
-            if (!mValid || !c.mValid)
-            {
-                return mValid == c.mValid;
-            }
-            return c.mRed == mRed && c.mGreen == mGreen && c.mBlue == mBlue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValid ? (mRed << 16) | (mGreen << 8) | mBlue : -1;
-        }
+        public byte Blue { get { return mBlue; } }
     }
 
     /// <summary>A set of elements (the selection handed to external commands).</summary>
@@ -189,77 +99,9 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Element> mItems = new List<Element>();
 
-        public int Size
-        {
-            get { return mItems.Count; }
-        }
-
-        public bool IsEmpty
-        {
-            get { return mItems.Count == 0; }
-        }
-
-        public bool Insert(Element element)
-        {
-            if (Contains(element))
-            {
-                return false;
-            }
-            mItems.Add(element);
-            return true;
-        }
-
-        public bool Contains(Element element)
-        {
-            return element != null && mItems.Any(e => e.Id == element.Id && e.Document == element.Document);
-        }
-
-        public int Erase(Element element)
-        {
-            return mItems.RemoveAll(e => element != null && e.Id == element.Id && e.Document == element.Document);
-        }
-
-        public void Clear()
-        {
-            mItems.Clear();
-        }
-
         public IEnumerator GetEnumerator()
         {
             return mItems.GetEnumerator();
-        }
-
-        public ElementSetIterator ForwardIterator()
-        {
-            return new ElementSetIterator(mItems);
-        }
-    }
-
-    /// <summary>Iterator over an ElementSet.</summary>
-    public class ElementSetIterator : IEnumerator
-    {
-        private readonly List<Element> mItems;
-        private int mIndex = -1;
-
-        internal ElementSetIterator(List<Element> items)
-        {
-            mItems = items;
-        }
-
-        public object Current
-        {
-            get { return mItems[mIndex]; }
-        }
-
-        public bool MoveNext()
-        {
-            mIndex++;
-            return mIndex < mItems.Count;
-        }
-
-        public void Reset()
-        {
-            mIndex = -1;
         }
     }
 
@@ -268,23 +110,9 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Category> mItems = new List<Category>();
 
-        public int Size
-        {
-            get { return mItems.Count; }
-        }
-
-        public bool IsEmpty
-        {
-            get { return mItems.Count == 0; }
-        }
-
         public bool Insert(Category category)
         {
-            if (category == null)
-            {
-                throw new Autodesk.Revit.Exceptions.ArgumentNullException("category");
-            }
-            if (Contains(category))
+            if (mItems.Contains(category))
             {
                 return false;
             }
@@ -292,30 +120,12 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
-        public bool Contains(Category category)
-        {
-            return category != null && mItems.Any(c => c.Id == category.Id);
-        }
-
-        public int Erase(Category category)
-        {
-            return mItems.RemoveAll(c => category != null && c.Id == category.Id);
-        }
-
-        public void Clear()
-        {
-            mItems.Clear();
-        }
-
         public IEnumerator GetEnumerator()
         {
             return mItems.GetEnumerator();
         }
 
-        internal IEnumerable<Category> Items
-        {
-            get { return mItems; }
-        }
+        internal IEnumerable<Category> Items { get { return mItems; } }
     }
 
     /// <summary>The parameters of an element.</summary>
@@ -326,21 +136,6 @@ namespace Autodesk.Revit.DB
         internal ParameterSet(List<Parameter> items)
         {
             mItems = items;
-        }
-
-        public int Size
-        {
-            get { return mItems.Count; }
-        }
-
-        public bool IsEmpty
-        {
-            get { return mItems.Count == 0; }
-        }
-
-        public bool Contains(Parameter parameter)
-        {
-            return parameter != null && mItems.Any(p => p.Id == parameter.Id);
         }
 
         public IEnumerator GetEnumerator()

@@ -8,28 +8,16 @@ namespace Autodesk.Revit.DB
     {
         INVALID = -1,
         OST_Walls = -2000011,
-        OST_Windows = -2000014,
-        OST_Doors = -2000023,
         OST_Floors = -2000032,
-        OST_Roofs = -2000035,
-        OST_Ceilings = -2000038,
-        OST_Columns = -2000100,
-        OST_GenericModel = -2000151,
-        OST_Rooms = -2000160,
         OST_Levels = -2000240,
         OST_Views = -2000279,
         OST_Materials = -2000700,
-        OST_StructuralFoundation = -2001300,
         OST_StructuralFraming = -2001320,
         OST_StructuralColumns = -2001330,
-        OST_Loads = -2005200,
-        OST_PointLoads = -2005201,
-        OST_LineLoads = -2005202,
         OST_AreaLoads = -2005203,
         /// <summary>The add-in's spelling of OST_AreaLoads (same value).</summary>
         OST_AreaLoad = -2005203,
         OST_BeamAnalytical = -2009630,
-        OST_BraceAnalytical = -2009633,
         OST_ColumnAnalytical = -2009636,
         OST_FloorAnalytical = -2009639,
         OST_WallAnalytical = -2009640
@@ -45,42 +33,22 @@ namespace Autodesk.Revit.DB
         WALL_TOP_OFFSET = -1001109,
         WALL_USER_HEIGHT_PARAM = -1001300,
         WALL_STRUCTURAL_SIGNIFICANT = -1001131,
-        ALL_MODEL_MARK = -1001203,
         STRUCTURAL_MATERIAL_PARAM = -1001311,
         FAMILY_BASE_LEVEL_PARAM = -1001352,
         FAMILY_TOP_LEVEL_PARAM = -1001353,
         INSTANCE_REFERENCE_LEVEL_PARAM = -1001367,
-        SYMBOL_NAME_PARAM = -1002002,
-        SYMBOL_FAMILY_NAME_PARAM = -1002003,
-        ELEM_FAMILY_AND_TYPE_PARAM = -1002051,
-        ELEM_TYPE_PARAM = -1002052,
-        ELEM_FAMILY_PARAM = -1002053,
         FLOOR_PARAM_IS_STRUCTURAL = -1006116,
-        FLOOR_ATTR_THICKNESS_PARAM = -1006129,
         FLOOR_HEIGHTABOVELEVEL_PARAM = -1006160,
         LEVEL_PARAM = -1006162,
         LEVEL_ELEV = -1007200,
-        ALL_MODEL_TYPE_COMMENTS = -1010105,
-        ALL_MODEL_INSTANCE_COMMENTS = -1010106,
-        ALL_MODEL_DESCRIPTION = -1010103
+        ALL_MODEL_TYPE_COMMENTS = -1010105
     }
 
     /// <summary>Groups under which parameters appear in the properties palette.</summary>
     public enum BuiltInParameterGroup
     {
         INVALID = -1,
-        PG_DATA = -5000100,
-        PG_IDENTITY_DATA = -5000099,
-        PG_CONSTRAINTS = -5000098,
-        PG_GEOMETRY = -5000097,
-        PG_STRUCTURAL = -5000096,
-        PG_MATERIALS = -5000095,
-        PG_TEXT = -5000094,
-        PG_GENERAL = -5000093,
-        PG_STRUCTURAL_ANALYSIS = -5000092,
-        PG_ANALYSIS_RESULTS = -5000091,
-        PG_CONSTRUCTION = -5000090,
-        PG_GRAPHICS = -5000089
+        PG_DATA = -5000100
     }
 
     /// <summary>Data type of a parameter definition.</summary>
@@ -119,24 +87,11 @@ namespace Autodesk.Revit.DB
     /// <summary>Groups of element types that have a document default.</summary>
     public enum ElementTypeGroup
     {
-        AreaLoadType,
-        BeamSystemType,
-        CeilingType,
-        ColumnType,
-        CurtainSystemType,
-        FloorType,
-        FoundationSlabType,
-        LevelType,
-        LineLoadType,
-        PointLoadType,
-        RoofType,
-        StructuralFramingType,
-        StructuralColumnType,
-        TextNoteType,
-        ViewType3D,
-        ViewTypeFloorPlan,
-        WallType,
-        WallFoundationType
+        AreaLoadType = 0,
+        FloorType = 5,
+        StructuralFramingType = 11,
+        StructuralColumnType = 12,
+        WallType = 16
     }
 
     /// <summary>Kind of a view.</summary>
@@ -149,16 +104,8 @@ namespace Autodesk.Revit.DB
         ThreeD = 4,
         Schedule = 5,
         DrawingSheet = 6,
-        ProjectBrowser = 7,
-        Report = 8,
-        DraftingView = 10,
-        Legend = 11,
-        SystemBrowser = 12,
         EngineeringPlan = 115,
-        AreaPlan = 116,
-        Section = 117,
-        Detail = 118,
-        Internal = 214
+        Section = 117
     }
 
     /// <summary>Function of a layer of a compound structure.</summary>
@@ -181,54 +128,20 @@ namespace Autodesk.Revit.DB
         Model = 1
     }
 
-    /// <summary>Detail level of a view or an override.</summary>
-    public enum ViewDetailLevel
-    {
-        Undefined = 0,
-        Coarse = 1,
-        Medium = 2,
-        Fine = 3
-    }
-
-    /// <summary>Kind of a category.</summary>
-    public enum CategoryType
-    {
-        Invalid = 0,
-        Model = 1,
-        Annotation = 2,
-        Internal = 3,
-        AnalyticalModel = 4
-    }
-
     /// <summary>State of a transaction, sub-transaction or transaction group.</summary>
     public enum TransactionStatus
     {
         Uninitialized = 0,
         Started = 1,
         RolledBack = 2,
-        Committed = 3,
-        Pending = 4,
-        Error = 5,
-        Proceed = 6
+        Committed = 3
     }
 
     /// <summary>Order in which updaters of one transaction run.</summary>
     public enum ChangePriority
     {
         GridsLevelsReferencePlanes = 0,
-        Annotations = 1,
-        Views = 2,
-        FloorsRoofsStructuralWalls = 3,
         Structure = 4,
-        RoomsSpacesZones = 5,
-        MEPAccessoriesFittingsSegmentsWires = 6,
-        MEPCalculations = 7,
-        MEPFixtures = 8,
-        MEPSystems = 9,
-        DoorsOpeningsWindows = 10,
-        InteriorWalls = 11,
-        FreeStandingComponents = 12,
-        Rebar = 13,
-        ConnectionsAndDetailing = 14
+        RoomsSpacesZones = 5
     }
 }

@@ -5,15 +5,12 @@ namespace Autodesk.Revit.Exceptions
     /// <summary>Base of the exceptions thrown by the Revit API.</summary>
     public class ApplicationException : System.ApplicationException
     {
-        public ApplicationException() { }
         public ApplicationException(string message) : base(message) { }
-        public ApplicationException(string message, System.Exception inner) : base(message, inner) { }
     }
 
     /// <summary>The object is in a state where the operation is not allowed.</summary>
     public class InvalidOperationException : ApplicationException
     {
-        public InvalidOperationException() { }
         public InvalidOperationException(string message) : base(message) { }
     }
 
@@ -26,36 +23,15 @@ namespace Autodesk.Revit.Exceptions
     /// <summary>A document was modified while no transaction was open on it.</summary>
     public class ModificationOutsideTransactionException : ModificationForbiddenException
     {
-        public ModificationOutsideTransactionException()
-            : base("Attempt to modify the model outside of transaction.") { }
-        public ModificationOutsideTransactionException(string message) : base(message) { }
-    }
-
-    /// <summary>The object was deleted or its document closed.</summary>
-    public class InvalidObjectException : InvalidOperationException
-    {
-        public InvalidObjectException(string message) : base(message) { }
+        public ModificationOutsideTransactionException() : base("Attempt to modify the model outside of transaction.") { }
     }
 
     /// <summary>An argument is not valid.</summary>
     public class ArgumentException : ApplicationException
     {
-        public ArgumentException() { }
         public ArgumentException(string message) : base(message) { }
         public ArgumentException(string message, string paramName) : base(message) { ParamName = paramName; }
         public string ParamName { get; private set; }
-    }
-
-    /// <summary>A required argument was null.</summary>
-    public class ArgumentNullException : ArgumentException
-    {
-        public ArgumentNullException(string paramName) : base("The input argument \"" + paramName + "\" of function is null.", paramName) { }
-    }
-
-    /// <summary>An argument is outside its valid range.</summary>
-    public class ArgumentOutOfRangeException : ArgumentException
-    {
-        public ArgumentOutOfRangeException(string message) : base(message) { }
     }
 
     /// <summary>The operation was cancelled (e.g. by a handler answering Abort).</summary>
@@ -68,12 +44,6 @@ namespace Autodesk.Revit.Exceptions
     public class FileNotFoundException : ApplicationException
     {
         public FileNotFoundException(string message) : base(message) { }
-    }
-
-    /// <summary>A file could not be read or written.</summary>
-    public class FileAccessException : ApplicationException
-    {
-        public FileAccessException(string message) : base(message) { }
     }
 
     /// <summary>A file's content could not be understood.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for Revit's API (RevitAPI.dll): internal planar-polygon maths behind the stand-in's faces
-// (areas, normals, point containment, and triangulation by ear clipping with holes bridged in).
+// (areas, normals, and triangulation by ear clipping with holes bridged in).
 using System;
 using System.Collections.Generic;
 
@@ -26,32 +26,10 @@ namespace Autodesk.Revit.DB
             return new XYZ(x / 2, y / 2, z / 2);
         }
 
-        /// <summary>The loop's points in order: each curve's tessellation without its end point, repeats dropped.</summary>
-        internal static List<XYZ> LoopPoints(CurveLoop loop)
-        {
-            List<XYZ> pts = new List<XYZ>();
-            foreach (Curve c in loop)
-            {
-                IList<XYZ> t = c.Tessellate();
-                for (int i = 0; i < t.Count - 1; i++)
-                {
-                    if (pts.Count == 0 || pts[pts.Count - 1].DistanceTo(t[i]) > GeometryObject.VertexTolerance)
-                    {
-                        pts.Add(t[i]);
-                    }
-                }
-            }
-            while (pts.Count > 1 && pts[pts.Count - 1].DistanceTo(pts[0]) <= GeometryObject.VertexTolerance)
-            {
-                pts.RemoveAt(pts.Count - 1);
-            }
-            return pts;
-        }
-
         /// <summary>A unit vector perpendicular to the (unit) normal; with v = n × u, (u, v, n) is right-handed.</summary>
         internal static XYZ Perpendicular(XYZ n)
         {
-            XYZ helper = Math.Abs(n.Z) < 0.9 ? XYZ.BasisZ : XYZ.BasisX;
+            XYZ helper = Math.Abs(n.Z) < 0.9 ? new XYZ(0, 0, 1) : new XYZ(1, 0, 0);
             return helper.CrossProduct(n).Normalize();
         }
 
@@ -79,33 +57,12 @@ namespace Autodesk.Revit.DB
             return a / 2;
         }
 
-        /// <summary>Even-odd test of a 2D point against a 2D polygon.</summary>
-        internal static bool Contains(double[][] poly, double x, double y)
-        {
-            bool inside = false;
-            int n = poly.Length;
-            for (int i = 0, j = n - 1; i < n; j = i++)
-            {
-                double[] a = poly[i];
-                double[] b = poly[j];
-                if ((a[1] > y) != (b[1] > y))
-                {
-                    double xi = a[0] + (y - a[1]) * (b[0] - a[0]) / (b[1] - a[1]);
-                    if (x < xi)
-                    {
-                        inside = !inside;
-                    }
-                }
-            }
-            return inside;
-        }
-
         /// <summary>
         /// Triangulates a planar region: loops[0] is the outer boundary, the others are holes in it.
         /// Returns triangles as index triples into the concatenation of the loops' points, each
         /// turning counterclockwise about the normal.
         /// </summary>
-        internal static List<int[]> Triangulate(IList<IList<XYZ>> loops, XYZ normal)
+        internal static List<int[]> Triangulate(List<List<XYZ>> loops, XYZ normal)
         {
             XYZ n = normal.Normalize();
             XYZ u = Perpendicular(n);
@@ -114,7 +71,7 @@ namespace Autodesk.Revit.DB
             List<double[]> pts = new List<double[]>();
             List<List<int>> rings = new List<List<int>>();
             double minX = double.MaxValue, minY = double.MaxValue, maxX = double.MinValue, maxY = double.MinValue;
-            foreach (IList<XYZ> loop in loops)
+            foreach (List<XYZ> loop in loops)
             {
                 List<int> ring = new List<int>();
                 foreach (double[] p in Project(loop, u, v))
