@@ -29,7 +29,11 @@ namespace MivoDor.Datas
             request.ContentType = "application/x-www-form-urlencoded";
 
             request.GetRequestStream().Close();
-            string response = new StreamReader(((HttpWebResponse)request.GetResponse()).GetResponseStream(), System.Text.Encoding.UTF8).ReadToEnd();
+            string response;
+            using (WebResponse webResponse = request.GetResponse())
+            {
+                response = new StreamReader(webResponse.GetResponseStream(), System.Text.Encoding.UTF8).ReadToEnd();
+            }
             if (!string.IsNullOrEmpty(response))
             {
                 XmlDocument doc = new XmlDocument();
@@ -249,7 +253,11 @@ namespace MivoDor.Datas
             writer.Write(byteContent, 0, byteContent.Length);
             writer.Close();
             
-            string result = new StreamReader(((HttpWebResponse)request.GetResponse()).GetResponseStream(), System.Text.Encoding.UTF8).ReadToEnd();
+            string result;
+            using (WebResponse webResponse = request.GetResponse())
+            {
+                result = new StreamReader(webResponse.GetResponseStream(), System.Text.Encoding.UTF8).ReadToEnd();
+            }
 
             if (MivoDorApplication.App.PrivateMode)
             {
