@@ -13,11 +13,6 @@ namespace MivoDor.Dialogs
     {
         #region Membres
         /// <summary>
-        /// Set once ContentRendered has been raised, so that it is raised only once.
-        /// </summary>
-        private bool mContentRendered = false;
-
-        /// <summary>
         /// True while UpdateStatus lets the window process its messages. A click on the close box
         /// at that moment would pull the window from under the running work, so it is refused.
         /// </summary>
@@ -26,7 +21,7 @@ namespace MivoDor.Dialogs
 
         #region Evénements
         /// <summary>
-        /// Raised once, when the window is first shown and drawn.
+        /// Raised once, when the window is first shown and drawn (Shown comes only once).
         /// </summary>
         public event EventHandler ContentRendered;
         #endregion
@@ -46,7 +41,7 @@ namespace MivoDor.Dialogs
 
         #region Méthodes publiques
         /// <summary>
-        /// Shows the step's text and the progress (0 to 100, clamped) at once, even though the
+        /// Shows the step's text and the progress (0 to 100) at once, even though the
         /// caller keeps the user interface thread busy.
         /// </summary>
         public void UpdateStatus(string text, int percent)
@@ -54,15 +49,6 @@ namespace MivoDor.Dialogs
             if (this.IsDisposed)
             {
                 return;
-            }
-
-            if (percent < progressBar_status.Minimum)
-            {
-                percent = progressBar_status.Minimum;
-            }
-            if (percent > progressBar_status.Maximum)
-            {
-                percent = progressBar_status.Maximum;
             }
 
             label_status.Text = text;
@@ -98,12 +84,6 @@ namespace MivoDor.Dialogs
         #region Evénements de la fenêtre
         private void ProgressStatusUI_Shown(object sender, EventArgs e)
         {
-            if (mContentRendered)
-            {
-                return;
-            }
-            mContentRendered = true;
-
             // The window is drawn before the work starts, since the handlers keep the thread busy.
             this.Refresh();
 
