@@ -14,8 +14,8 @@ using System.Windows.Forms;
 namespace MivoDor.Commands
 {
     /// <summary>
-    /// The command opens its own transactions, one per family edit plus one for the import, so
-    /// Revit must not wrap it in one.
+    /// The command opens its own transactions, one per family edit plus one for the import (and
+    /// one on the template), so Revit must not wrap it in one.
     /// </summary>
     [TransactionAttribute(TransactionMode.Manual)]
     public class ImportMivoDorDatas : IExternalCommand, IExternalCommandAvailability
@@ -23,6 +23,7 @@ namespace MivoDor.Commands
 
         #region PRIVATE VARIABLES
         private ExternalCommandData CommandData;
+        private string mErrorMessage;
         #endregion
 
         #region PUBLIC METHODS
@@ -47,8 +48,12 @@ namespace MivoDor.Commands
             progress.ContentRendered += new EventHandler(Progress_ContentRendered);
             progress.ShowDialog();
 
-            // Success is returned even when the template is missing or the import rolls back,
-            // since failures are handled inside the handler.
+            // A missing template or a rolled back import closes the window and fails the command.
+            if (mErrorMessage != null)
+            {
+                message = mErrorMessage;
+                return Result.Failed;
+            }
             return Result.Succeeded;
         }
 
@@ -67,22 +72,25 @@ namespace MivoDor.Commands
             // The template path is fixed under the user's Documents folder; nothing is imported
             // unless the file is there.
             string sTemplatePath = System.IO.Path.Combine(sMyDocumentPath, "MivoDor", "MivoDor_Gabarit_2019.rte");
-            Document DocTemplate = CommandData.Application.ActiveUIDocument.Document.Application.OpenDocumentFile(sTemplatePath);
+            Document DocTemplate = File.Exists(sTemplatePath) ? CommandData.Application.ActiveUIDocument.Document.Application.OpenDocumentFile(sTemplatePath) : null;
             if (DocTemplate != null)
             {
                 progress.UpdateStatus("Création des paramètres MivoDor d'ossature", 10);
                 // Framing families lacking the parameter are edited and reloaded one by one,
                 // before the import transaction opens, because EditFamily cannot run while a
                 // transaction is open on the project.
+                // The elements are listed first: a reload changes the project's element table, which
+                // stops a collector being iterated.
                 foreach (Element elem in new FilteredElementCollector(CommandData.Application.ActiveUIDocument.Document).
-                    OfCategory(BuiltInCategory.OST_StructuralFraming))
+                    OfCategory(BuiltInCategory.OST_StructuralFraming).ToElements())
                 {
                     if (elem is FamilyInstance)
                     {
                         FamilyInstance instance = elem as FamilyInstance;
                         // The lookup is per instance, so a family with several placed instances
-                        // may be checked again after it was reloaded.
-                        if (ParametersMgr.FindParameter(instance.Document, "MivoDorConnected", instance) == null)
+                        // may be checked again after it was reloaded. An in-place family cannot be
+                        // edited and is left as it is.
+                        if (ParametersMgr.FindParameter(instance.Document, "MivoDorConnected", instance) == null && instance.Symbol.Family.IsEditable)
                         {
                             Document famDoc = CommandData.Application.ActiveUIDocument.Document.EditFamily(instance.Symbol.Family);
                             using (Transaction transEditFamily = new Transaction(famDoc, "MivoDor Add Connected Parameter"))
@@ -93,26 +101,35 @@ namespace MivoDor.Commands
                                     // The family document needs its own transaction; a failure
                                     // rolls back only that family and moves to the next instance.
                                     ParametersMgr.CreateFamilyParameter(famDoc, BuiltInParameterGroup.INVALID, "MivoDorConnected", false);
-                                    // Reloading replaces the family in the project with
-                                    // FamilyLoadOptions deciding overwrite behaviour.
-                                    famDoc.LoadFamily(CommandData.Application.ActiveUIDocument.Document, new FamilyLoadOptions());
                                     transEditFamily.Commit();
+                                    // Reloading replaces the family in the project with
+                                    // FamilyLoadOptions deciding overwrite behaviour; Revit loads a
+                                    // family document only once its transaction is committed.
+                                    famDoc.LoadFamily(CommandData.Application.ActiveUIDocument.Document, new FamilyLoadOptions());
                                 }
                                 catch
                                 {
                                     transEditFamily.RollBack();
                                     continue;
                                 }
+                                finally
+                                {
+                                    famDoc.Close(false);
+                                }
                             }
                         }
                     }
                 }
 
+                // The load values are set on the template's floor types before they are copied, so
+                // the template has a transaction of its own, rolled back when it ends.
+                using (Transaction transTemplate = new Transaction(DocTemplate, "MivoDor Floor Loads"))
                 using (Transaction trans = new Transaction(CommandData.Application.ActiveUIDocument.Document, "MivoDor Import Datas"))
                 {
                     try
                     {
                         trans.Start();
+                        transTemplate.Start();
                         // Ids collected here belong to the template document and are copied in one
                         // batch after both floor types and materials are gathered.
                         List<ElementId> collacted = new List<ElementId>();
@@ -361,23 +378,29 @@ namespace MivoDor.Commands
                         // project.
                         setting.AnalyticalModelAutoCheckMemberSupports = true;
 
-                        // The dialog is closed before commit; on an exception the dialog is left
-                        // open.
+                        // The dialog is closed before commit; on an exception the catch closes it.
                         progress.Close();
 
                         trans.Commit();
                     }
-                    catch
+                    catch (Exception ex)
                     {
                         // Any failure undoes all project changes in this transaction, including
-                        // parameter creation and family loads.
+                        // parameter creation and family loads, and is reported by Execute.
                         trans.RollBack();
+                        mErrorMessage = ex.Message;
+                        progress.Close();
                     }
                 }
 
                 // Closed without saving, so changes made to the template's floor type parameters
                 // are discarded.
                 DocTemplate.Close(false);
+            }
+            else
+            {
+                mErrorMessage = "Le gabarit MivoDor est introuvable : " + sTemplatePath;
+                progress.Close();
             }
         }
 

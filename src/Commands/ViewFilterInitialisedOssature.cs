@@ -52,8 +52,8 @@ namespace MivoDor.Commands
                     transaction.Start();
                     #region BEAM
                     ParameterFilterElement filter = GetFilter(view.Document, sFilterBeamName);
-                    // Removal requires both filters to exist; a missing one throws and rolls back
-                    // any removal already done for the beam filter.
+                    // The beam filter is on the view, as Execute checked; a column filter deleted
+                    // from the project has left the view with it and is skipped below.
                     if (filter == null)
                         throw new Exception("filter does not exist");
                     if (IsFilterActive(view, sFilterBeamName))
@@ -61,9 +61,7 @@ namespace MivoDor.Commands
                     #endregion
                     #region COLUMN
                     filter = GetFilter(view.Document, sFilterColumnName);
-                    if (filter == null)
-                        throw new Exception("filter does not exist");
-                    if (IsFilterActive(view, sFilterColumnName))
+                    if (filter != null && IsFilterActive(view, sFilterColumnName))
                         view.RemoveFilter(filter.Id);
                     #endregion
 

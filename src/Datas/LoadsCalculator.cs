@@ -154,9 +154,10 @@ namespace MivoDor.Datas
                                     // a local peak or trough, depending on its neighbours.
                                     XYZ vector1 = FloorLoadedContour[i][(j + 1) % FloorLoadedContour[i].Count];
                                     XYZ vector2 = FloorLoadedContour[i][(j + 2) % FloorLoadedContour[i].Count];
-                                    // test the segment normally (not at the extremeties)
-                                    if (MathUtils.IsLowerOrEqual(vector0.Y, y, _eps) && MathUtils.IsLowerOrEqual(vector1.Y, y, _eps)
-                                        || MathUtils.IsHigherOrEqual(vector0.Y, y, _eps) && MathUtils.IsHigherOrEqual(vector1.Y, y, _eps))
+                                    // skip a segment wholly on one side; one touching the line at
+                                    // a vertex goes to the special cases below
+                                    if (MathUtils.IsLower(vector0.Y, y, _eps) && MathUtils.IsLower(vector1.Y, y, _eps)
+                                        || MathUtils.IsHigher(vector0.Y, y, _eps) && MathUtils.IsHigher(vector1.Y, y, _eps))
                                         continue;
 
                                     // cas spécial : point d'inflexion en envers
@@ -195,8 +196,9 @@ namespace MivoDor.Datas
                                                 interSects.Add(vector1);
                                         }
                                     }
-                                    // cas special : point d'inflexion en point culminant
-                                    if (MathUtils.IsEqual(vector1.Y, y, _eps))
+                                    // cas special : point d'inflexion en point culminant (else: the
+                                    // end of a flat run, handled above, counts only once)
+                                    else if (MathUtils.IsEqual(vector1.Y, y, _eps))
                                     {
                                         if (MathUtils.IsLower(vector0.Y, y, _eps) && MathUtils.IsLower(vector2.Y, y, _eps)
                                             || MathUtils.IsHigher(vector0.Y, y, _eps) && MathUtils.IsHigher(vector2.Y, y, _eps)
@@ -261,11 +263,11 @@ namespace MivoDor.Datas
                                 while (MathUtils.IsHigher(valCourantSeg, interSects[startSplitBeamPoint + 1].X, _eps))
                                 {
                                     startSplitBeamPoint += 2;
-                                    if (startSplitBeamPoint >= interSects.Count)
+                                    if (startSplitBeamPoint + 1 >= interSects.Count)
                                         break;
                                     lastPointInBorder = interSects[startSplitBeamPoint].X;
                                 }
-                                if (startSplitBeamPoint >= interSects.Count)
+                                if (startSplitBeamPoint + 1 >= interSects.Count)
                                 {
                                     break;
                                 }

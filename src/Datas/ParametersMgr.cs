@@ -109,10 +109,10 @@ namespace MivoDor.Datas
             string paramFileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "MivoDor", sSharedParameterFileName);
             familyDoc.Application.SharedParametersFilename = paramFileName;
             DefinitionFile definitionFile = familyDoc.Application.OpenSharedParameterFile();
-            // A missing or unreadable file throws, and the previous file name is then not
-            // restored.
+            // A missing or unreadable file throws, once the previous file name is restored.
             if (definitionFile == null)
             {
+                familyDoc.Application.SharedParametersFilename = oldParamFile;
                 throw new Exception("Cannot open shared parameter file " + paramFileName);
             }
             foreach (DefinitionGroup dg in definitionFile.Groups)
@@ -148,6 +148,7 @@ namespace MivoDor.Datas
             DefinitionFile definitionFile = doc.Application.OpenSharedParameterFile();
             if (definitionFile == null)
             {
+                doc.Application.SharedParametersFilename = oldParamFile;
                 throw new Exception("Cannot open shared parameter file " + paramFileName);
             }
             foreach (DefinitionGroup dg in definitionFile.Groups)

@@ -42,31 +42,37 @@ namespace MivoDor.Datas
                 Thread.CurrentThread.CurrentCulture = new CultureInfo("");
                 try
                 {
-                    doc.LoadXml(response);
-                }
-                catch
-                {
-                    response = response.Substring(1);
-                    doc.LoadXml(response);
-                }
-                foreach (XmlNode node0 in doc.ChildNodes)
-                {
-                    if (node0.Name.ToLower() == "MivoDor".ToLower())
+                    try
                     {
-                        foreach (XmlNode node1 in node0)
+                        doc.LoadXml(response);
+                    }
+                    catch
+                    {
+                        response = response.Substring(1);
+                        doc.LoadXml(response);
+                    }
+                    foreach (XmlNode node0 in doc.ChildNodes)
+                    {
+                        if (node0.Name.ToLower() == "MivoDor".ToLower())
                         {
-                            if (node1.Name == "PermanentLoadCoef")
+                            foreach (XmlNode node1 in node0)
                             {
-                                permanentCoef = double.Parse(node1.InnerText);
-                            }
-                            else if (node1.Name == "ExploitationLoadCoef")
-                            {
-                                exploitationCoef = double.Parse(node1.InnerText);
+                                if (node1.Name == "PermanentLoadCoef")
+                                {
+                                    permanentCoef = double.Parse(node1.InnerText);
+                                }
+                                else if (node1.Name == "ExploitationLoadCoef")
+                                {
+                                    exploitationCoef = double.Parse(node1.InnerText);
+                                }
                             }
                         }
                     }
                 }
-                Thread.CurrentThread.CurrentCulture = oldCult;
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = oldCult;
+                }
             }
         }
         public static BeamAffectations RequestAffectations(StructuralProjectInfo spi)
@@ -298,19 +304,19 @@ namespace MivoDor.Datas
                         {
                             CreateNode(doc, "Family", FamilyManager.RevitFamilyNameToMivoDor(sbi.RevitBeam.Symbol.FamilyName), nodeBeam);
                             CreateNode(doc, "IsConnected", sbi.IsConnected ? "true" : "false", nodeBeam);
-                            CreateNode(doc, "Length", Autodesk.Revit.DB.UnitUtils.ConvertFromInternalUnits((sbi.EndPt - sbi.StartPt).GetLength(), Autodesk.Revit.DB.DisplayUnitType.DUT_CENTIMETERS).ToString(), nodeBeam);
+                            CreateNode(doc, "Length", Autodesk.Revit.DB.UnitUtils.ConvertFromInternalUnits((sbi.EndPt - sbi.StartPt).GetLength(), Autodesk.Revit.DB.DisplayUnitType.DUT_CENTIMETERS).ToString(CultureInfo.InvariantCulture), nodeBeam);
 
                             if (sbi.FloorLoads != null && sbi.FloorLoads.Count > 0)
                             {
-                                CreateNode(doc, "FloorTotalLoad", Autodesk.Revit.DB.UnitUtils.ConvertFromInternalUnits(StructuralElementInfo.ComputeSurfacicWeigthPerM2(sbi.FloorLoads[0], true), Autodesk.Revit.DB.DisplayUnitType.DUT_KILONEWTONS_PER_SQUARE_METER).ToString(), nodeBeam);
-                                CreateNode(doc, "FloorSurfaceSupported", Autodesk.Revit.DB.UnitUtils.ConvertFromInternalUnits(sbi.FloorLoads[0].Area, Autodesk.Revit.DB.DisplayUnitType.DUT_SQUARE_METERS).ToString(), nodeBeam);
+                                CreateNode(doc, "FloorTotalLoad", Autodesk.Revit.DB.UnitUtils.ConvertFromInternalUnits(StructuralElementInfo.ComputeSurfacicWeigthPerM2(sbi.FloorLoads[0], true), Autodesk.Revit.DB.DisplayUnitType.DUT_KILONEWTONS_PER_SQUARE_METER).ToString(CultureInfo.InvariantCulture), nodeBeam);
+                                CreateNode(doc, "FloorSurfaceSupported", Autodesk.Revit.DB.UnitUtils.ConvertFromInternalUnits(sbi.FloorLoads[0].Area, Autodesk.Revit.DB.DisplayUnitType.DUT_SQUARE_METERS).ToString(CultureInfo.InvariantCulture), nodeBeam);
                             }
                         }
                         else if (sci != null)
                         {
                             CreateNode(doc, "Family", FamilyManager.RevitFamilyNameToMivoDor(sci.RevitColumn.Symbol.FamilyName), nodeBeam);
                             CreateNode(doc, "Vertical", "true", nodeBeam);
-                            CreateNode(doc, "Length", Autodesk.Revit.DB.UnitUtils.ConvertFromInternalUnits((sci.EndPt - sci.StartPt).GetLength(), Autodesk.Revit.DB.DisplayUnitType.DUT_CENTIMETERS).ToString(), nodeBeam);
+                            CreateNode(doc, "Length", Autodesk.Revit.DB.UnitUtils.ConvertFromInternalUnits((sci.EndPt - sci.StartPt).GetLength(), Autodesk.Revit.DB.DisplayUnitType.DUT_CENTIMETERS).ToString(CultureInfo.InvariantCulture), nodeBeam);
                         }
 
                         if (sei is StructuralStickInfo)
@@ -320,7 +326,7 @@ namespace MivoDor.Datas
                         }
 
 
-                        CreateNode(doc, "Load", Autodesk.Revit.DB.UnitUtils.ConvertFromInternalUnits(sei.GetTotalWeight(false, true), Autodesk.Revit.DB.DisplayUnitType.DUT_KILONEWTONS).ToString(), nodeBeam);
+                        CreateNode(doc, "Load", Autodesk.Revit.DB.UnitUtils.ConvertFromInternalUnits(sei.GetTotalWeight(false, true), Autodesk.Revit.DB.DisplayUnitType.DUT_KILONEWTONS).ToString(CultureInfo.InvariantCulture), nodeBeam);
 
                         if (sbi != null)
                         {

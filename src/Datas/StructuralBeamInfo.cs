@@ -82,7 +82,7 @@ namespace MivoDor.Datas
             {
                 if (mDiameterParameter != null)
                 {
-                    return mDiameterParameter.AsDouble().ToString();
+                    return Autodesk.Revit.DB.UnitUtils.ConvertFromInternalUnits(mDiameterParameter.AsDouble(), Autodesk.Revit.DB.DisplayUnitType.DUT_MILLIMETERS).ToString();
                 }
                 else
                 {
@@ -105,7 +105,7 @@ namespace MivoDor.Datas
             {
                 if (mSpacingParameter != null)
                 {
-                    return mSpacingParameter.AsDouble().ToString();
+                    return Autodesk.Revit.DB.UnitUtils.ConvertFromInternalUnits(mSpacingParameter.AsDouble(), Autodesk.Revit.DB.DisplayUnitType.DUT_MILLIMETERS).ToString();
                 }
                 else
                 {

@@ -38,6 +38,7 @@ namespace MivoDor.Datas
         public MyList<StructuralElementInfo> AllSupportingFathers;
 
         bool WeightCalculated = false;
+        bool WeightWithFloorCoeff;
         double TotalWeight;
         public StructuralElementInfo(Element inElement)
         {
@@ -103,7 +104,7 @@ namespace MivoDor.Datas
         }
         public double GetTotalWeight(bool forceCalcul = false, bool applyFloorCoeff = true)
         {
-            if (WeightCalculated && !forceCalcul)
+            if (WeightCalculated && !forceCalcul && WeightWithFloorCoeff == applyFloorCoeff)
             {
                 return TotalWeight;
             }
@@ -123,15 +124,16 @@ namespace MivoDor.Datas
             {
                 if (sei is StructuralBeamInfo)
                 {
-                    WeightSum += sei.GetTotalWeight(forceCalcul) / 2;
+                    WeightSum += sei.GetTotalWeight(forceCalcul, applyFloorCoeff) / 2;
                 }
                 else if (sei is StructuralColumnInfo)
                 {
-                    WeightSum += sei.GetTotalWeight(forceCalcul);
+                    WeightSum += sei.GetTotalWeight(forceCalcul, applyFloorCoeff);
                 }
             }
 
             WeightCalculated = true;
+            WeightWithFloorCoeff = applyFloorCoeff;
             TotalWeight = WeightSum;
 
             return WeightSum;

@@ -95,9 +95,8 @@ namespace MivoDor.Datas
             {
                 #region recupération nuance acier
                 Material TheRevitMaterial = RevitFamilyInstance.Document.GetElement(RevitFamilyInstance.StructuralMaterialId) as Material;
-                if (TheRevitMaterial != null)
+                if (TheRevitMaterial != null && TheRevitMaterial.Name.Length >= 3)
                 {
-                    // Throws if the material name is shorter than three characters.
                     string HistoricSteelGrade = TheRevitMaterial.Name.Substring(TheRevitMaterial.Name.Length - 3);
                     int ico;
                     if (int.TryParse(HistoricSteelGrade, out ico))
@@ -126,7 +125,7 @@ namespace MivoDor.Datas
                 if (mivoDorMaterial == null)
                 {
                     string path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "MivoDor", "MivoDor_Gabarit_2019.rte");
-                    Document NewMaterialDoc = RevitFamilyInstance.Document.Application.OpenDocumentFile(path);
+                    Document NewMaterialDoc = System.IO.File.Exists(path) ? RevitFamilyInstance.Document.Application.OpenDocumentFile(path) : null;
                     if (NewMaterialDoc != null)
                     {
                         Material typeMaterial = new FilteredElementCollector(NewMaterialDoc).OfClass(typeof(Material)).Where(x => { return x.Name == mivoDorMaterialName; }).FirstOrDefault() as Material;

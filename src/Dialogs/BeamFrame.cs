@@ -40,8 +40,10 @@ namespace MivoDor.Dialogs
 
         private void button_beam_viewweightdetails_Click(object sender, EventArgs e)
         {
-            BeamDetail bd = new BeamDetail(mSBI);
-            bd.ShowDialog();
+            using (BeamDetail bd = new BeamDetail(mSBI))
+            {
+                bd.ShowDialog();
+            }
         }
 
         /// <summary>

@@ -339,9 +339,9 @@ namespace MivoDor.Dialogs
                     double linearWeight = sli.GetLinearWeight(false, true);
                     // Maps the beam's linear weight to 0..1 across the model range, then from
                     // green to red. With min 10, max 30 and weight 20, param is 0.5 and R = G =
-                    // 1.75. At min the colour is (0, 3.5, 0), at max (3.5, 0, 0). Unchecked beams
-                    // get uniform grey 0.6.
-                    double param = ((linearWeight - mMinLinearWeight) / (mMaxLinearWeight - mMinLinearWeight));
+                    // 1.75. At min the colour is (0, 3.5, 0), at max (3.5, 0, 0), as when all beams
+                    // weigh the same. Unchecked beams get uniform grey 0.6.
+                    double param = mMaxLinearWeight > mMinLinearWeight ? ((linearWeight - mMinLinearWeight) / (mMaxLinearWeight - mMinLinearWeight)) : 0.0;
                     RShade = 3.5 * param;
                     GShade = 3.5 * (1.0 - param);
                     BShade = 0.0;
@@ -363,7 +363,7 @@ namespace MivoDor.Dialogs
                     double weight = sli.GetTotalWeight(false, true);
                     // Same mapping as for beams, using total column weight against the column
                     // min/max.
-                    double param = ((weight - mMinWeight) / (mMaxWeight - mMinWeight));
+                    double param = mMaxWeight > mMinWeight ? ((weight - mMinWeight) / (mMaxWeight - mMinWeight)) : 0.0;
                     RShade = 3.5 * param;
                     GShade = 3.5 * (1.0 - param);
                     BShade = 0.0;
@@ -546,7 +546,8 @@ namespace MivoDor.Dialogs
 
         private void listView_affectations_ItemSelectionChanged(object sender, ListViewItemSelectionChangedEventArgs e)
         {
-            if (mDuringInit)
+            // A deselected item leaves the affectation shown until another one is selected.
+            if (mDuringInit || !e.IsSelected)
                 return;
 
             // The list items are added in the same order as mAffectations.Affectations, so the

@@ -539,7 +539,7 @@ namespace MivoDor.Dialogs
         /// <summary>
         /// Grey (0.6, 0.6, 0.6) when "Non" is selected. Otherwise the load is normalised into the
         /// min..max range, red gets that fraction and blue the rest. Example: min 10, max 30, beam
-        /// 25 gives 0.75, so r 0.75, g 0, b 0.25.
+        /// 25 gives 0.75, so r 0.75, g 0, b 0.25. Beams that all weigh the same are blue.
         /// </summary>
         private void UpdateBeamsColor()
         {
@@ -556,12 +556,12 @@ namespace MivoDor.Dialogs
                     if (comboBox_display_loads_type.SelectedIndex == 1)
                     {
                         // usiing absolute load
-                        loadValuePourcent = (bi.GetTotalWeight(false, true) - mMinWeight) / (mMaxWeight - mMinWeight);
+                        loadValuePourcent = mMaxWeight > mMinWeight ? (bi.GetTotalWeight(false, true) - mMinWeight) / (mMaxWeight - mMinWeight) : 0;
                     }
                     else if (comboBox_display_loads_type.SelectedIndex == 2)
                     {
                         // usiing linear load
-                        loadValuePourcent = (bi.GetLinearWeight(false, true) - mMinLinearWeight) / (mMaxLinearWeight - mMinLinearWeight);
+                        loadValuePourcent = mMaxLinearWeight > mMinLinearWeight ? (bi.GetLinearWeight(false, true) - mMinLinearWeight) / (mMaxLinearWeight - mMinLinearWeight) : 0;
                     }
                     r = 1.0 * (loadValuePourcent);
                     v = 0;

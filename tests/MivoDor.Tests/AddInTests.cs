@@ -51,13 +51,24 @@ public class AddInTests
         Assert.Equal(new[] { privateMode, dialogV3 }, new[] { MivoDorApplication.App.PrivateMode, MivoDorApplication.App.UseDialogV3 });
     }
 
-    [Fact]
-    public void ImportBringsTheMivoDorFloorTypesMaterialsParametersAndTypes()
+    static readonly string sTemplate = Path.Combine(Env.Home, "MivoDor_Gabarit_2019.rte");
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ImportBringsTheMivoDorFloorTypesMaterialsParametersAndTypes(bool templateWithLoads)
     {
         // The sample with its beam family renamed and without MivoDorConnected, the base HE-A type and the support check.
         Host host = Env.Start(Env.Model("Sample.rvt", "^.*MivoDorConnected.*\n", "", "^FamilySymbol 51\n(  .*\n)*", "", "Supports = true", "Supports = false",
             "^  Name = IPE$", "  Name = Poutre"));
         Document doc = host.Document;
+        if (templateWithLoads)
+        {
+            // The template's floor types carry the two load parameters already.
+            File.WriteAllText(sTemplate, File.ReadAllText(sTemplate).Replace("Document 0\n",
+                "Document 0\n  Binding = Charge d'Exploitation | AreaForce | Type | 7ba07ab7-dd9b-41f3-be01-167c4f56c4e8 | PG_DATA | OST_Floors\n"
+                + "  Binding = Charge Permanente | AreaForce | Type | 613b4024-37bf-4e41-8d24-d00daf8efad3 | PG_DATA | OST_Floors\n"));
+        }
 
         List<Form> windows = Env.Drive(() => Env.Press(host, "Importer les éléments MivoDor"), w => { });
 
@@ -72,14 +83,46 @@ public class AddInTests
             "Acier de construction S275", "Acier de construction S355", "Acier de construction S460",
         });
         Assert.NotNull(ParametersMgr.FindParameter(doc, "MivoDorConnected", (FamilyInstance)doc.GetElement(new ElementId(70))));
-        Element floor = doc.GetElement(new ElementId(90));
-        Assert.True(floor.LookupParameter("Charge Permanente") != null && floor.LookupParameter("Charge d'Exploitation") != null);
+        if (templateWithLoads)
+        {
+            Element floorType = all(typeof(FloorType)).Single(e => e.Name == "_MivoDor_Collaborant_18 cm");
+            Func<string, double> load = n => Math.Round(UnitUtils.ConvertFromInternalUnits(floorType.LookupParameter(n).AsDouble(), DisplayUnitType.DUT_DECANEWTONS_PER_SQUARE_METER), 6);
+            Assert.Equal(new[] { 250.0, 100.0 }, new[] { load("Charge d'Exploitation"), load("Charge Permanente") });
+        }
+        else
+        {
+            Element floor = doc.GetElement(new ElementId(90));
+            Assert.True(floor.LookupParameter("Charge Permanente") != null && floor.LookupParameter("Charge d'Exploitation") != null);
+        }
         string saved = Env.Saved(doc);
         Func<string, string> ipe000 = family => all(typeof(FamilySymbol)).Single(e => name(e) == family + "/IPE000_MivoDor").Id + "\n";
         Assert.Contains("DefaultFamilyType = OST_StructuralFraming | " + ipe000("IPE"), saved);
         Assert.Contains("DefaultFamilyType = OST_StructuralColumns | " + ipe000("Poteau IPE"), saved);
         Assert.StartsWith("_MivoDor_", doc.GetElement(new ElementId(int.Parse(Regex.Match(saved, @"DefaultElementType = FloorType \| (\d+)").Groups[1].Value))).Name);
         Assert.Contains("AnalyticalModelAutoCheckMemberSupports = true", saved);
+    }
+
+    [Theory]
+    [InlineData(null)]
+    [InlineData("Document 0\n")]
+    public void ImportWithoutItsTemplateOrItsTypesClosesItsWindowAndFailsWithoutChangingTheModel(string template)
+    {
+        Host host = Env.Start(Env.Model("Sample.rvt"));
+        if (template == null)
+        {
+            File.Delete(sTemplate);
+        }
+        else
+        {
+            File.WriteAllText(sTemplate, template);
+        }
+        string before = Env.Saved(host.Document);
+
+        // A progress window left open would stay until Drive gives up.
+        Env.Drive(() => host.Press("Importer les éléments MivoDor"), w => { });
+
+        Assert.Contains(template == null ? "introuvable" : "empty", host.Messages.Single().Details);
+        Assert.Equal(before, Env.Saved(host.Document));
     }
 
     [Theory]
@@ -161,6 +204,25 @@ public class AddInTests
         Assert.Equal(new[] { 420.0, 250.0, 310.0 }, new[] { mm(beam.Symbol, "Tombant"), mm(beam, "Diametre_vides"), mm(beam, "Distance_entre_deux_vides") });
         Assert.Equal("Acier de construction S355", doc.GetElement(beam.StructuralMaterialId).Name);
         Assert.Equal(1, ParametersMgr.FindParameter(doc, "MivoDorInitialised", beam).AsInteger());
+        // The openings read back in millimetres, as they were written.
+        StructuralBeamInfo info = new StructuralBeamInfo(beam);
+        Assert.Equal(new[] { "250", "310" }, new[] { info.Diameter, info.Spacing });
+    }
+
+    [Fact]
+    public void SolutionWhoseSteelIsNeitherInTheProjectNorInAMissingTemplateKeepsTheSteel()
+    {
+        Document doc = Env.Start(Env.Model("Sample.rvt")).Document;
+        File.Delete(sTemplate);
+        var solution = new BeamAffectations.Affectation.AlternateSolution { Family = "IPE", Calibre = "220", SteelGrade = "460" };
+        var affectation = new BeamAffectations.Affectation { Ids = { 70 }, Solutions = { solution } };
+
+        FamilyManager.LoadAllMissingFamilies(doc, affectation, solution);
+        solution.ApplySolution(doc, affectation.Ids, null, null);
+
+        FamilyInstance beam = (FamilyInstance)doc.GetElement(new ElementId(70));
+        Assert.Equal("IPE220_MivoDor", beam.Symbol.Name);
+        Assert.Equal("Acier de construction S275", doc.GetElement(beam.StructuralMaterialId).Name);
     }
 
     [Fact]

@@ -83,12 +83,31 @@ static class Env
     /// <summary>
     /// Runs action while a timer ticking in its modal loops posts onWindow for each window shown
     /// (so that the windows it opens are seen too); a failure there, or a minute, closes them all.
+    /// Windows that do their work in their Shown event and close before a tick are seen by a
+    /// watching thread, and only listed.
     /// </summary>
     public static List<Form> Drive(Action action, Action<Form> onWindow)
     {
         List<Form> seen = new List<Form>();
         Exception error = null;
         Stopwatch watch = Stopwatch.StartNew();
+        HashSet<Form> glimpsed = new HashSet<Form>();
+        bool done = false;
+        Thread watcher = new Thread(() =>
+        {
+            while (!done)
+            {
+                try
+                {
+                    glimpsed.UnionWith(Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList());
+                }
+                catch (InvalidOperationException)
+                {
+                }
+                Thread.Sleep(1);
+            }
+        }) { IsBackground = true };
+        watcher.Start();
         using (Control marshal = new Control())
         using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 1 })
         {
@@ -122,6 +141,9 @@ static class Env
             timer.Start();
             action();
         }
+        done = true;
+        watcher.Join();
+        seen.AddRange(glimpsed.Except(seen));
         if (error != null)
         {
             throw new Exception("In a window: " + error.Message, error);

@@ -2,9 +2,11 @@
 // spreading, the updater and private mode.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using MivoDor.Datas;
@@ -63,6 +65,45 @@ public class ServiceTests
 
         Assert.StartsWith(frame + ": ", shown);
         Assert.Contains(text, shown);
+    }
+
+    [Fact]
+    public void ColumnFrameWeighsTheBeamItCarriesWithoutTheFloorCoefficients()
+    {
+        Host host = Env.Start(Env.Model("Sample.rvt"));
+        string shown = null, expected = null;
+
+        Env.Drive(() => Env.Press(host, cAnalyse), w =>
+        {
+            Env.ClickElement(w, 60);
+            shown = Env.Find<Label>(w, "label_column_total_weight").Text;
+            // Column 60 carries half of beam 70.
+            StructuralBeamInfo beam = ((StructuralProjectInfo)Env.Field(w, "mSPI")).mBeams.Single(b => b.RevitElement.Id.IntegerValue == 70);
+            expected = MivoDor.Dialogs.UITools.UserWeightValue(host.Document, beam.GetTotalWeight(true, false) / 2);
+            w.Close();
+        });
+
+        Assert.Equal(expected, shown);
+    }
+
+    [Fact]
+    public void RequestToTheServiceWritesItsNumbersWithAPointInAnyCulture()
+    {
+        Host host = Env.Start(Env.Model("Sample.rvt"), "");
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("fr-FR");
+        try
+        {
+            Env.Drive(() => Env.Press(host, cAnalyse), w => w.Close());
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
+
+        MatchCollection numbers = Regex.Matches(File.ReadAllText(Path.Combine(Env.Home, "request.xml")), "<(Length|Load|FloorTotalLoad|FloorSurfaceSupported)>([^<]*)<");
+        Assert.Contains(numbers.Cast<Match>(), m => m.Groups[2].Value.Contains("."));
+        Assert.All(numbers.Cast<Match>(), m => Assert.Matches(@"^-?\d+(\.\d+)?(E[-+]\d+)?$", m.Groups[2].Value));
     }
 
     [Fact]
@@ -161,11 +202,13 @@ public class ServiceTests
         }
     }
 
-    [Fact]
-    public void FloorLoadIsSpreadOnTheTwoBeamsThatCarryIt()
+    /// <summary>
+    /// The loads (kN) of two 6 m beams at y = 0 and y = 4 m carrying a floor of 20 cm of concrete
+    /// spanning between them, with the given boundary lines, and 1.5 kN/m² more on its first metre
+    /// along the beam at y = 0.
+    /// </summary>
+    static double[] BeamLoads(string boundary)
     {
-        // A 6 m x 4 m floor, 20 cm of concrete, spanning 4 m between two 6 m beams, with
-        // 1.5 kN/m² more on its first metre along the beam at y = 0.
         Host host = Env.Start(Env.Write(@"Level 1
   Name = N1
   Elevation = 3
@@ -197,7 +240,7 @@ Beam 8
 Floor 9
   Type = 4
   Level = 1
-  Boundary = 0 0 3; 6 0 3; 6 4 3; 0 4 3
+" + boundary + @"
   SpanDirection = 90
   Supports = 7, 8
 AreaLoad 10
@@ -209,14 +252,35 @@ AreaLoad 10
 
         StructuralProjectInfo spi = new StructuralProjectInfo(host.Document);
         LoadsCalculator.Calculate(spi);
+        return spi.mBeams.OrderBy(b => b.RevitElement.Id.IntegerValue)
+            .Select(b => UnitUtils.ConvertFromInternalUnits(b.GetTotalWeight(), DisplayUnitType.DUT_KILONEWTONS)).ToArray();
+    }
+
+    [Fact]
+    public void FloorLoadIsSpreadOnTheTwoBeamsThatCarryIt()
+    {
+        // A 6 m x 4 m floor.
+        double[] loads = BeamLoads("  Boundary = 0 0 3; 6 0 3; 6 4 3; 0 4 3");
 
         // Eurocode factors 1.35 (permanent: 1 kN/m² and the self weight) and 1.5 (live: 2.5 kN/m²).
         double floor = 24 * (1.35 * (1.0 + 2500 * 0.2 * 9.80665 / 1000) + 1.5 * 2.5);
-        double[] loads = spi.mBeams.OrderBy(b => b.RevitElement.Id.IntegerValue)
-            .Select(b => UnitUtils.ConvertFromInternalUnits(b.GetTotalWeight(), DisplayUnitType.DUT_KILONEWTONS)).ToArray();
         // Half the floor on each beam, the 9 kN more on the first; within one 5 cm strip of the 6 m.
         Assert.InRange(loads[1] / (floor / 2), 0.99, 1.01);
         Assert.InRange((loads[0] - loads[1]) / 9, 0.99, 1.01);
+    }
+
+    [Theory]
+    // The outline's edge at y = 4 m split at x = 3 m, on a strip line that crosses the opening.
+    [InlineData("0 0 3; 6 0 3; 6 4 3; 0 4 3", "0 0 3; 6 0 3; 6 4 3; 3 4 3; 0 4 3")]
+    // An L whose edge at x = 3 m lies on a strip line that crosses the opening, in both directions.
+    [InlineData("0 0 3; 3 0 3; 3 2 3; 6 2 3; 6 4 3; 0 4 3", "0 4 3; 6 4 3; 6 2 3; 3 2 3; 3 0 3; 0 0 3")]
+    public void FloorLoadIsTheSameWhenAVertexOfTheFloorLiesOnAStripLine(string outline, string sameOutline)
+    {
+        const string cOpening = "\n  Boundary = 2 2.5 3; 4 2.5 3; 4 3.5 3; 2 3.5 3";
+        double[] expected = BeamLoads("  Boundary = " + outline + cOpening);
+        double[] loads = BeamLoads("  Boundary = " + sameOutline + cOpening);
+
+        Assert.Equal(expected.Select(l => Math.Round(l, 6)), loads.Select(l => Math.Round(l, 6)));
     }
 
     [Fact]

@@ -32,12 +32,12 @@ namespace Autodesk.Revit.ApplicationServices
         }
 
         /// <summary>Opens a project (.rvt), template (.rte) or family (.rfa) file of the stand-in
-        /// format; an already open file gives its open document; a missing file gives null.</summary>
+        /// format; an already open file gives its open document; a missing file throws.</summary>
         public Document OpenDocumentFile(string fileName)
         {
             if (!File.Exists(fileName))
             {
-                return null;
+                throw new Autodesk.Revit.Exceptions.FileNotFoundException("The file " + fileName + " does not exist.");
             }
             string full = Path.GetFullPath(fileName);
             Document doc = mDocuments.FirstOrDefault(d => d.PathName == full);

@@ -40,6 +40,11 @@ namespace Autodesk.Revit.DB
             return Where(e => e is ElementType);
         }
 
+        public IList<Element> ToElements()
+        {
+            return this.ToList();
+        }
+
         public IEnumerator<Element> GetEnumerator()
         {
             return mDoc.mElements.Values.Where(e => mFilters.All(f => f(e))).ToList().GetEnumerator();

@@ -189,6 +189,10 @@ namespace Autodesk.Revit.DB
         /// <summary>Loads the family of this family document into a project.</summary>
         public Family LoadFamily(Document targetDocument, IFamilyLoadOptions familyLoadOptions)
         {
+            if (IsModifiable)
+            {
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The family document is currently modifiable: close its transaction before calling LoadFamily.");
+            }
             if (targetDocument.IsModifiable)
             {
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("The target document is currently modifiable: the family cannot be loaded into it.");
