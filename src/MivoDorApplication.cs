@@ -161,14 +161,14 @@ namespace MivoDor
 
 
             // Analyser la maquette
-            var ipn2 = Path.Combine(assemblyDir, "resources", "IPN.png");
+            var analyseIcon = Path.Combine(assemblyDir, "resources", "IPN.png");
             PushButtonData analyseStructure = new PushButtonData("AnalyseStructure",
                 "Démarrer l'analyse",
                 assemblyPath,
                 "MivoDor.Commands.AnalyseStructure");
             analyseStructure.AvailabilityClassName = "MivoDor.Commands.AnalyseStructure";
             analyseStructure.ToolTip = "Lancer l'analyse structurelle MivoDor";
-            analyseStructure.LargeImage = NewBitmapImage(ipn2);
+            analyseStructure.LargeImage = NewBitmapImage(analyseIcon);
             panel.AddItem(analyseStructure);
 
             // Ajout d'un séparateur

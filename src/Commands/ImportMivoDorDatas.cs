@@ -132,7 +132,7 @@ namespace MivoDor.Commands
                         transTemplate.Start();
                         // Ids collected here belong to the template document and are copied in one
                         // batch after both floor types and materials are gathered.
-                        List<ElementId> collacted = new List<ElementId>();
+                        List<ElementId> collected = new List<ElementId>();
 
                         // Recuperation type de sol
                         progress.UpdateStatus("Import des planchers MivoDor", 20);
@@ -140,10 +140,10 @@ namespace MivoDor.Commands
                         {
                             if (elemfloor is FloorType)
                             {
-                                FloorType floot = elemfloor as FloorType;
+                                FloorType floorType = elemfloor as FloorType;
                                 // Only these three floor type names are imported; names must match
                                 // exactly, including spaces and accents.
-                                if (floot.Name == "_MivoDor_Alveolé_37cm" || floot.Name == "_MivoDor_Collaborant_18 cm" || floot.Name == "_MivoDor_Predalles_22 cm")
+                                if (floorType.Name == "_MivoDor_Alveolé_37cm" || floorType.Name == "_MivoDor_Collaborant_18 cm" || floorType.Name == "_MivoDor_Predalles_22 cm")
                                 {
                                     // Recuperation si type de plancher existe
                                     bool bExist = false;
@@ -151,7 +151,7 @@ namespace MivoDor.Commands
                                     // not copied, but the load values below are still set.
                                     foreach (Element elementType in new FilteredElementCollector(CommandData.Application.ActiveUIDocument.Document).OfCategory(BuiltInCategory.OST_Floors).WhereElementIsElementType())
                                     {
-                                        if ((elementType as FloorType).Name == floot.Name)
+                                        if ((elementType as FloorType).Name == floorType.Name)
                                         {
                                             bExist = true;
                                             break;
@@ -159,44 +159,44 @@ namespace MivoDor.Commands
                                     }
 
                                     // Guards against adding the same template id twice.
-                                    if (bExist == false && collacted.Contains(floot.Id) == false)
+                                    if (bExist == false && collected.Contains(floorType.Id) == false)
                                     {
-                                        collacted.Add(floot.Id);
+                                        collected.Add(floorType.Id);
                                     }
 
                                     // Creation de paramètre de charges d'exploitation
-                                    Parameter parameter = null;
-                                    Parameter parameter1 = null;
-                                    foreach (Parameter param in floot.Parameters)
+                                    Parameter exploitationParameter = null;
+                                    Parameter permanentParameter = null;
+                                    foreach (Parameter param in floorType.Parameters)
                                     {
                                         if (param.Definition.Name == "Charge d'Exploitation")
-                                            parameter = param;
+                                            exploitationParameter = param;
                                         if (param.Definition.Name == "Charge Permanente")
-                                            parameter1 = param;
+                                            permanentParameter = param;
                                     }
 
                                     // When missing, a project parameter bound to floors is created
                                     // instead.
-                                    if (parameter == null)
+                                    if (exploitationParameter == null)
                                     {
-                                        parameter = ParametersMgr.CreateParameter(CommandData.Application.ActiveUIDocument.Document,
+                                        exploitationParameter = ParametersMgr.CreateParameter(CommandData.Application.ActiveUIDocument.Document,
                                             BuiltInCategory.OST_Floors, "Charge d'Exploitation", true);
                                     }
-                                    if (parameter1 == null)
+                                    if (permanentParameter == null)
                                     {
-                                        parameter1 = ParametersMgr.CreateParameter(CommandData.Application.ActiveUIDocument.Document,
+                                        permanentParameter = ParametersMgr.CreateParameter(CommandData.Application.ActiveUIDocument.Document,
                                             BuiltInCategory.OST_Floors, "Charge Permanente", true);
                                     }
 
-                                    if (parameter != null)
+                                    if (exploitationParameter != null)
                                     {
                                         // 250 daN/m² live load and 100 daN/m² permanent load,
                                         // converted to Revit internal units before storing.
-                                        parameter.Set(UnitUtils.ConvertToInternalUnits(250.0, DisplayUnitType.DUT_DECANEWTONS_PER_SQUARE_METER));
+                                        exploitationParameter.Set(UnitUtils.ConvertToInternalUnits(250.0, DisplayUnitType.DUT_DECANEWTONS_PER_SQUARE_METER));
                                     }
-                                    if (parameter1 != null)
+                                    if (permanentParameter != null)
                                     {
-                                        parameter1.Set(UnitUtils.ConvertToInternalUnits(100.0, DisplayUnitType.DUT_DECANEWTONS_PER_SQUARE_METER));
+                                        permanentParameter.Set(UnitUtils.ConvertToInternalUnits(100.0, DisplayUnitType.DUT_DECANEWTONS_PER_SQUARE_METER));
                                     }
                                 }
                             }
@@ -328,9 +328,9 @@ namespace MivoDor.Commands
                                 {
                                     // Steel materials S275, S355 and S460 are added to the same
                                     // copy batch as the floor types.
-                                    if (collacted.Contains(mat.Id) == false)
+                                    if (collected.Contains(mat.Id) == false)
                                     {
-                                        collacted.Add(mat.Id);
+                                        collected.Add(mat.Id);
                                     }
                                 }
                             }
@@ -343,7 +343,7 @@ namespace MivoDor.Commands
 
                         // Throws if the id list is empty, which lands in the catch and rolls the
                         // whole import back.
-                        ICollection<ElementId> newElementIds = ElementTransformUtils.CopyElements(DocTemplate, collacted,
+                        ICollection<ElementId> newElementIds = ElementTransformUtils.CopyElements(DocTemplate, collected,
                             CommandData.Application.ActiveUIDocument.Document, Transform.Identity, options);
 
                         ElementId floortypeId = null;

@@ -58,9 +58,9 @@ namespace MivoDor.Commands
         protected static ParameterFilterElement CreateFilterWithEqualRule(Document doc, string filterName, BuiltInCategory category, Parameter parameter, int valueFilter)
         {
             // Create rule
-            FilterRule rule1 = ParameterFilterRuleFactory.CreateEqualsRule(parameter.Id, valueFilter);
+            FilterRule rule = ParameterFilterRuleFactory.CreateEqualsRule(parameter.Id, valueFilter);
             // Create filter
-            ElementParameterFilter filter = new ElementParameterFilter(rule1);
+            ElementParameterFilter filter = new ElementParameterFilter(rule);
 
             // Categories
             List<ElementId> cats = new List<ElementId>();
@@ -80,9 +80,9 @@ namespace MivoDor.Commands
         protected static ParameterFilterElement CreateFilterWithEqualRule(Document doc, string filterName, BuiltInCategory category, Parameter parameter, string valueFilter)
         {
             // Create rule
-            FilterRule rule1 = ParameterFilterRuleFactory.CreateEqualsRule(parameter.Id, valueFilter, true);
+            FilterRule rule = ParameterFilterRuleFactory.CreateEqualsRule(parameter.Id, valueFilter, true);
             // Create filter
-            ElementParameterFilter filter = new ElementParameterFilter(rule1);
+            ElementParameterFilter filter = new ElementParameterFilter(rule);
 
             // Categories
             List<ElementId> cats = new List<ElementId>();

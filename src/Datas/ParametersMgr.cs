@@ -68,10 +68,10 @@ namespace MivoDor.Datas
         /// </summary>
         public static Parameter FindFirstParameter(Document doc, BuiltInCategory category, string parameterName)
         {
-            FilteredElementCollector column_coll = new FilteredElementCollector(doc)
+            FilteredElementCollector collector = new FilteredElementCollector(doc)
                         .OfCategory(category);
 
-            foreach (Element element in column_coll)
+            foreach (Element element in collector)
             {
                 if (element is FamilyInstance)
                 {
@@ -83,10 +83,10 @@ namespace MivoDor.Datas
 
         public static Parameter FindFirstParameter(Document doc, BuiltInCategory category, BuiltInParameter bp)
         {
-            FilteredElementCollector column_coll = new FilteredElementCollector(doc)
+            FilteredElementCollector collector = new FilteredElementCollector(doc)
                         .OfCategory(category);
 
-            foreach (Element element in column_coll)
+            foreach (Element element in collector)
             {
                 if (element is FamilyInstance)
                 {

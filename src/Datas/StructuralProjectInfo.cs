@@ -33,12 +33,12 @@ namespace MivoDor.Datas
             double perm = 1;
             double exp = 1;
 
-            ServerCommunication.GetFloorLoadConstants(out exp, out perm);
+            ServerCommunication.GetFloorLoadConstants(out perm, out exp);
 
 
             // Floors must be collected first. LinkAreaLoadsWithFloors looks up hosts in mFloors,
             // and MakeElementsLinks iterates every collected element.
-            GetAllFloors(exp, perm);
+            GetAllFloors(perm, exp);
             GetAllWalls();
             GetAllBeams();
             GetAllColumns();
@@ -316,12 +316,12 @@ namespace MivoDor.Datas
             mBeams = new List<StructuralBeamInfo>();
             if (mAllStructuralElements == null) mAllStructuralElements = new List<StructuralElementInfo>();
 
-            FilteredElementCollector fecfloors
+            FilteredElementCollector fecbeams
               = new FilteredElementCollector(RevitDocument);
-            fecfloors.OfCategory(BuiltInCategory.OST_StructuralFraming);
+            fecbeams.OfCategory(BuiltInCategory.OST_StructuralFraming);
 
 
-            foreach (Autodesk.Revit.DB.Element elem in fecfloors)
+            foreach (Autodesk.Revit.DB.Element elem in fecbeams)
             {
                 FamilyInstance foundFamilyInstance = elem as FamilyInstance;
 
@@ -345,11 +345,11 @@ namespace MivoDor.Datas
             mColumns = new List<StructuralColumnInfo>();
             if (mAllStructuralElements == null) mAllStructuralElements = new List<StructuralElementInfo>();
 
-            FilteredElementCollector fecfloors
+            FilteredElementCollector feccolumns
               = new FilteredElementCollector(RevitDocument);
-            fecfloors.OfCategory(BuiltInCategory.OST_StructuralColumns);
+            feccolumns.OfCategory(BuiltInCategory.OST_StructuralColumns);
 
-            foreach (Autodesk.Revit.DB.Element elem in fecfloors)
+            foreach (Autodesk.Revit.DB.Element elem in feccolumns)
             {
                 FamilyInstance fi = elem as FamilyInstance;
 
@@ -372,11 +372,11 @@ namespace MivoDor.Datas
             mWalls = new List<StructuralWallInfo>();
             if (mAllStructuralElements == null) mAllStructuralElements = new List<StructuralElementInfo>();
 
-            FilteredElementCollector fecfloors
+            FilteredElementCollector fecwalls
               = new FilteredElementCollector(RevitDocument);
-            fecfloors.OfCategory(BuiltInCategory.OST_Walls);
+            fecwalls.OfCategory(BuiltInCategory.OST_Walls);
 
-            foreach (Autodesk.Revit.DB.Element elem in fecfloors)
+            foreach (Autodesk.Revit.DB.Element elem in fecwalls)
             {
                 Wall foundWall = elem as Wall;
 

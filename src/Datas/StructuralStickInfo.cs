@@ -98,10 +98,10 @@ namespace MivoDor.Datas
                 if (TheRevitMaterial != null && TheRevitMaterial.Name.Length >= 3)
                 {
                     string HistoricSteelGrade = TheRevitMaterial.Name.Substring(TheRevitMaterial.Name.Length - 3);
-                    int ico;
-                    if (int.TryParse(HistoricSteelGrade, out ico))
+                    int grade;
+                    if (int.TryParse(HistoricSteelGrade, out grade))
                     {
-                        switch (ico)
+                        switch (grade)
                         {
                             case 275:
                             case 355:
