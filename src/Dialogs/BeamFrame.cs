@@ -35,7 +35,7 @@ namespace MivoDor.Dialogs
             label_beam_linear_load.Text = UITools.UserLinearWeightValue(mSBI.RevitBeam.Document, mSBI.GetLinearWeight(true,true));
 
             // The developer breakdown button appears only in private mode.
-            button_debug.Visible = MivoDorApplication.App.PrivateMode ? true : false;
+            button_debug.Visible = MivoDorApplication.App.PrivateMode;
         }
 
         private void button_beam_viewweightdetails_Click(object sender, EventArgs e)

@@ -270,7 +270,6 @@ namespace MivoDor.Dialogs
             }
         }
 
-        // section : IsBeamsAffectation
         public Boolean IsBeamAffectation(BeamAffectations.Affectation affect)
         {
             if(affect.Ids.Count > 0)
@@ -329,14 +328,14 @@ namespace MivoDor.Dialogs
 
         void UpdateBeamsColor()
         {
-            foreach (StructuralBeamInfo sli in mSPI.mBeams)
+            foreach (StructuralBeamInfo sbi in mSPI.mBeams)
             {
                 double RShade = 0.6;
                 double GShade = 0.6;
                 double BShade = 0.6;
                 if (checkBox_displaycharges_beam.Checked)
                 {
-                    double linearWeight = sli.GetLinearWeight(false, true);
+                    double linearWeight = sbi.GetLinearWeight(false, true);
                     // Maps the beam's linear weight to 0..1 across the model range, then from
                     // green to red. With min 10, max 30 and weight 20, param is 0.5 and R = G =
                     // 1.75. At min the colour is (0, 3.5, 0), at max (3.5, 0, 0), as when all beams
@@ -346,21 +345,21 @@ namespace MivoDor.Dialogs
                     GShade = 3.5 * (1.0 - param);
                     BShade = 0.0;
                 }
-                mRenderer.SetMeshColor(sli.RevitBeam.Id.IntegerValue, RShade, GShade, BShade);
+                mRenderer.SetMeshColor(sbi.RevitBeam.Id.IntegerValue, RShade, GShade, BShade);
             }
             this.RefreshRdr();
         }
 
         void UpdateColumnsColor()
         {
-            foreach (StructuralColumnInfo sli in mSPI.mColumns)
+            foreach (StructuralColumnInfo sci in mSPI.mColumns)
             {
                 double RShade = 0.6;
                 double GShade = 0.6;
                 double BShade = 0.6;
                 if (checkBox_display_charges_columns.Checked)
                 {
-                    double weight = sli.GetTotalWeight(false, true);
+                    double weight = sci.GetTotalWeight(false, true);
                     // Same mapping as for beams, using total column weight against the column
                     // min/max.
                     double param = mMaxWeight > mMinWeight ? ((weight - mMinWeight) / (mMaxWeight - mMinWeight)) : 0.0;
@@ -368,7 +367,7 @@ namespace MivoDor.Dialogs
                     GShade = 3.5 * (1.0 - param);
                     BShade = 0.0;
                 }
-                mRenderer.SetMeshColor(sli.RevitColumn.Id.IntegerValue, RShade, GShade, BShade);
+                mRenderer.SetMeshColor(sci.RevitColumn.Id.IntegerValue, RShade, GShade, BShade);
             }
             this.RefreshRdr();
         }
@@ -442,7 +441,7 @@ namespace MivoDor.Dialogs
             int val = trackBar_floortransparency.Value;
             // Slider percent is turned into the value passed as transparency: 70 gives 0.3, 0
             // gives 1.0, 100 gives 0.0. Above 50 the meshes are also excluded from picking.
-            double transparency = 1.0 - (((double)val) / 100.0);
+            double transparency = 1.0 - (val / 100.0);
             foreach (StructuralFloorInfo sfi in mSPI.mFloors)
             {
                 mRenderer.SetMeshExcludeFromPicking(sfi.RevitElement.Id.IntegerValue, val > 50);
@@ -462,14 +461,14 @@ namespace MivoDor.Dialogs
             label_walltransparency.Enabled = checkBox_displaywalls.Checked;
             trackBar_walltransparency.Enabled = checkBox_displaywalls.Checked;
 
-            foreach (StructuralWallInfo sfi in mSPI.mWalls)
+            foreach (StructuralWallInfo swi in mSPI.mWalls)
             {
                 try
                 {
                     // Same rule as for floors: shown walls are excluded from picking, and one
                     // failing element does not stop the loop.
-                    mRenderer.SetMeshExcludeFromPicking(sfi.RevitElement.Id.IntegerValue, checkBox_displaywalls.Checked);
-                    mRenderer.Display(sfi.RevitElement.Id.IntegerValue, checkBox_displaywalls.Checked);
+                    mRenderer.SetMeshExcludeFromPicking(swi.RevitElement.Id.IntegerValue, checkBox_displaywalls.Checked);
+                    mRenderer.Display(swi.RevitElement.Id.IntegerValue, checkBox_displaywalls.Checked);
                 }
                 catch
                 {
@@ -488,11 +487,11 @@ namespace MivoDor.Dialogs
                 return;
 
             int val = trackBar_walltransparency.Value;
-            double transparency = 1.0 - (((double)val) / 100.0);
-            foreach (StructuralWallInfo sfi in mSPI.mWalls)
+            double transparency = 1.0 - (val / 100.0);
+            foreach (StructuralWallInfo swi in mSPI.mWalls)
             {
-                mRenderer.SetMeshExcludeFromPicking(sfi.RevitElement.Id.IntegerValue, val > 50);
-                mRenderer.SetMeshTransparency(sfi.RevitElement.Id.IntegerValue, transparency);
+                mRenderer.SetMeshExcludeFromPicking(swi.RevitElement.Id.IntegerValue, val > 50);
+                mRenderer.SetMeshTransparency(swi.RevitElement.Id.IntegerValue, transparency);
             }
             this.RefreshRdr();
         }
@@ -531,9 +530,7 @@ namespace MivoDor.Dialogs
 
         private void RequestPrescriptor()
         {
-            var affectations = ServerCommunication.RequestAffectations(this.mSPI);
-
-            this.mAffectations = affectations;
+            this.mAffectations = ServerCommunication.RequestAffectations(this.mSPI);
             UpdateAffectationList();
 
             // The apply button starts disabled and is enabled only when at least one affectation

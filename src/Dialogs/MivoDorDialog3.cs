@@ -151,11 +151,11 @@ namespace MivoDor.Dialogs
             listView_affectations.HeaderStyle = ColumnHeaderStyle.None;
             // One column as wide as the list, with headers hidden, makes each item a full-width
             // row in Details view.
-            ColumnHeader header1 = new ColumnHeader();
-            header1.Text = "MyHeader";
-            header1.Name = "MyColumn1";
-            header1.Width = listView_affectations.Width;
-            listView_affectations.Columns.Add(header1);
+            ColumnHeader header = new ColumnHeader();
+            header.Text = "MyHeader";
+            header.Name = "MyColumn1";
+            header.Width = listView_affectations.Width;
+            listView_affectations.Columns.Add(header);
             listView_affectations.ItemSelectionChanged += listView_affectations_ItemSelectionChanged;
 
 
@@ -219,27 +219,27 @@ namespace MivoDor.Dialogs
 
                 // False as soon as one id matching a beam or column is not IsInitialised. Ids
                 // matching neither list leave it true.
-                bool izAllInit = true;
+                bool allInitialized = true;
                 foreach (int id in affect.Ids)
                 {
                     var b = mSPI.mBeams.Find(x => x.RevitBeam.Id.IntegerValue == id);
                     if (b!=null && !b.IsInitialised)
                     {
-                        izAllInit = false;
+                        allInitialized = false;
                         break;
                     }
 
                     var c = mSPI.mColumns.Find(x => x.RevitColumn.Id.IntegerValue == id);
                     if (c != null && !c.IsInitialised)
                     {
-                        izAllInit = false;
+                        allInitialized = false;
                         break;
                     }
                 }
 
                 // Green only when every element is initialised and there is no error. Any error
                 // gives red. Otherwise the default colour stays.
-                if (izAllInit && String.IsNullOrEmpty(affect.Error))
+                if (allInitialized && String.IsNullOrEmpty(affect.Error))
                 {
                     item.BackColor = System.Drawing.Color.FromArgb(163, 253, 153);
                 }
@@ -436,9 +436,7 @@ namespace MivoDor.Dialogs
         private void RequestPrescriptor()
         {
             // client message
-            var aff = ServerCommunication.RequestAffectations(mSPI);
-
-            mAffectations = aff;
+            mAffectations = ServerCommunication.RequestAffectations(mSPI);
             UpdateAffectationList();
             // The bulk apply button is enabled only when the server proposed at least one
             // affectation.
@@ -456,8 +454,8 @@ namespace MivoDor.Dialogs
         {
             if (mDuringInit) return;
 
-            int indx = e.ItemIndex;
-            BeamAffectations.Affectation a = mAffectations.Affectations[indx];
+            int index = e.ItemIndex;
+            BeamAffectations.Affectation a = mAffectations.Affectations[index];
 
             UpdateUIOfAffectation(a);
 
@@ -673,20 +671,20 @@ namespace MivoDor.Dialogs
             foreach (var aff in mAffectations.Affectations)
             {
                 DataGridViewRow row = new DataGridViewRow();
-                bool izAllInit = true;
+                bool allInitialized = true;
                 foreach (int id in aff.Ids)
                 {
                     var b = mSPI.mBeams.Find(x => x.RevitBeam.Id.IntegerValue == id);
                     if (b != null && !b.IsInitialised)
                     {
-                        izAllInit = false;
+                        allInitialized = false;
                         break;
                     }
 
                     var c = mSPI.mColumns.Find(x => x.RevitColumn.Id.IntegerValue == id);
                     if (c != null && !c.IsInitialised)
                     {
-                        izAllInit = false;
+                        allInitialized = false;
                         break;
                     }
                 }
@@ -702,7 +700,7 @@ namespace MivoDor.Dialogs
                         statusCol.Value = Resources.error_status;
                     else
                     {
-                        if (!izAllInit)
+                        if (!allInitialized)
                             statusCol.Value = Resources.sol_selected_status;
                         else
                             statusCol.Value = Resources.sol_applied_status;
@@ -710,11 +708,11 @@ namespace MivoDor.Dialogs
                 } 
                 else
                 {
-                    if (izAllInit)
+                    if (allInitialized)
                         statusCol.Value = Resources.applied_status;
                     else
                     {
-                        if (!izAllInit)
+                        if (!allInitialized)
                             statusCol.Value = Resources.sol_selected_status;
                         else
                             statusCol.Value = Resources.sol_applied_status;
@@ -785,14 +783,14 @@ namespace MivoDor.Dialogs
             {
                 string selValue = c.Value as string;
 
-                int indx = 0;
+                int index = 0;
                 foreach (var sol in aff.Solutions)
                 {
                     if (selValue == sol.Name) break;
-                    indx++;
+                    index++;
                 }
 
-                aff.CurrentSolutionIndex = indx;
+                aff.CurrentSolutionIndex = index;
             }
 
             UpdateSolutionsGridView();
