@@ -97,7 +97,6 @@ namespace MivoDor.Commands
                         throw new Exception("Error while creating MivoDor Initialised Ossature Filter");
 
                     OverrideGraphicSettings overrides = new OverrideGraphicSettings();
-                    FilteredElementCollector fillCollector = new FilteredElementCollector(view.Document).OfClass(typeof(FillPatternElement));
 
                     overrides.SetSurfaceForegroundPatternColor(new Color(0, 255, 0));
                     overrides.SetProjectionLineColor(new Color(0, 255, 0));
@@ -114,7 +113,6 @@ namespace MivoDor.Commands
                     if (filter == null)
                         throw new Exception("Error while creating MivoDor Initialised Ossature Filter");
                     overrides = new OverrideGraphicSettings();
-                    fillCollector = new FilteredElementCollector(view.Document).OfClass(typeof(FillPatternElement));
 
                     overrides.SetSurfaceForegroundPatternColor(new Color(0, 255, 0));
                     overrides.SetProjectionLineColor(new Color(0, 255, 0));

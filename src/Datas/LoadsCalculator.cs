@@ -59,16 +59,15 @@ namespace MivoDor.Datas
                         LoadedAreaLoadProceduresIds.Add(sli.RevitAreaLoad.Id);
                     }
 
-                    int imaxContourIndex = 0;
+                    int contourIndex = 0;
                     foreach (List<List<XYZ>> llr in LoadedAreaContours)
                     {
-                        ElementId loadId = LoadedAreaLoadProceduresIds[imaxContourIndex++];
-                        XYZ normal = new XYZ(0, 0, 1).Normalize();
+                        ElementId loadId = LoadedAreaLoadProceduresIds[contourIndex++];
                         // Builds a plane frame whose X follows the span direction and whose Z is
                         // vertical. OY = Z×OX and OX = OY×Z re-orthogonalise the axes so projected
                         // coordinates measure true lengths.
                         XYZ OX = new XYZ(Math.Cos(sfi.RevitFloor.SpanDirectionAngle), Math.Sin(sfi.RevitFloor.SpanDirectionAngle), 0).Normalize();
-                        XYZ OZ = normal;
+                        XYZ OZ = new XYZ(0, 0, 1).Normalize();
 
                         XYZ OY = OZ.CrossProduct(OX);
                         OY = OY.Normalize();
@@ -83,13 +82,13 @@ namespace MivoDor.Datas
                         foreach (List<XYZ> loadedRegion in llr)
                         {
                             List<XYZ> proj2Ddr = new List<XYZ>();
-                            foreach (XYZ vector3 in loadedRegion)
+                            foreach (XYZ point in loadedRegion)
                             {
                                 // The contour is projected into the span frame, and the box
                                 // records the Y range that the strip sweep will cover.
-                                XYZ vector = new XYZ(vector3.DotProduct(OX), vector3.DotProduct(OY), 0);
-                                AreaBBox.Enlarge(vector);
-                                proj2Ddr.Add(vector);
+                                XYZ projected = new XYZ(point.DotProduct(OX), point.DotProduct(OY), 0);
+                                AreaBBox.Enlarge(projected);
+                                proj2Ddr.Add(projected);
                             }
                             FloorLoadedContour.Add(proj2Ddr);
                         }
@@ -112,11 +111,11 @@ namespace MivoDor.Datas
                                 {
                                     // Z is forced to 1 before projection. OX and OY have no Z
                                     // component, so the value has no effect on the result.
-                                    XYZ vector3 = new XYZ(lc.Curve.GetEndPoint(0).X, lc.Curve.GetEndPoint(0).Y, 1);
-                                    XYZ vector4 = new XYZ(lc.Curve.GetEndPoint(1).X, lc.Curve.GetEndPoint(1).Y, 1);
+                                    XYZ start = new XYZ(lc.Curve.GetEndPoint(0).X, lc.Curve.GetEndPoint(0).Y, 1);
+                                    XYZ end = new XYZ(lc.Curve.GetEndPoint(1).X, lc.Curve.GetEndPoint(1).Y, 1);
 
-                                    XYZ p0 = new XYZ(vector3.DotProduct(OX), vector3.DotProduct(OY), 0);
-                                    XYZ p1 = new XYZ(vector4.DotProduct(OX), vector4.DotProduct(OY), 0);
+                                    XYZ p0 = new XYZ(start.DotProduct(OX), start.DotProduct(OY), 0);
+                                    XYZ p1 = new XYZ(end.DotProduct(OX), end.DotProduct(OY), 0);
                                     StructElemsExtremities.Add(new KeyValuePair<XYZ, XYZ>(p0, p1));
                                     RefBeamArray.Add(sbi);
                                 }
@@ -125,11 +124,11 @@ namespace MivoDor.Datas
                             {
                                 // Unlike beams, a wall without a location curve throws here.
                                 Curve lc = (((sei as StructuralWallInfo).RevitWall.Location as LocationCurve).Curve);
-                                XYZ vector3 = new XYZ(lc.GetEndPoint(0).X, lc.GetEndPoint(0).Y, 1);
-                                XYZ vector4 = new XYZ(lc.GetEndPoint(1).X, lc.GetEndPoint(1).Y, 1);
+                                XYZ start = new XYZ(lc.GetEndPoint(0).X, lc.GetEndPoint(0).Y, 1);
+                                XYZ end = new XYZ(lc.GetEndPoint(1).X, lc.GetEndPoint(1).Y, 1);
 
-                                XYZ p0 = new XYZ(vector3.DotProduct(OX), vector3.DotProduct(OY), 0);
-                                XYZ p1 = new XYZ(vector4.DotProduct(OX), vector4.DotProduct(OY), 0);
+                                XYZ p0 = new XYZ(start.DotProduct(OX), start.DotProduct(OY), 0);
+                                XYZ p1 = new XYZ(end.DotProduct(OX), end.DotProduct(OY), 0);
                                 StructElemsExtremities.Add(new KeyValuePair<XYZ, XYZ>(p0, p1));
                                 RefBeamArray.Add(null);
                             }
@@ -169,24 +168,24 @@ namespace MivoDor.Datas
                                         if (!MathUtils.IsEqual(vector1.Y, y, _eps) || MathUtils.IsEqual(vector2.Y, y, _eps)) // on attend le prochain segment pour savoir
                                             continue;
                                         double val = vector0.Y;
-                                        XYZ vector3 = vector0;
+                                        XYZ runStart = vector0;
                                         // Walks backward past vertices on the line to find the
                                         // side the contour came from. That side decides whether
                                         // the run crosses the line.
                                         for (int k = 1; k < FloorLoadedContour[i].Count; k++)
                                         {
-                                            XYZ vector4 = FloorLoadedContour[i][(j + FloorLoadedContour[i].Count - k) % FloorLoadedContour[i].Count];
-                                            val = vector4.Y;
+                                            XYZ previous = FloorLoadedContour[i][(j + FloorLoadedContour[i].Count - k) % FloorLoadedContour[i].Count];
+                                            val = previous.Y;
                                             if (!MathUtils.IsEqual(val, y, _eps))
                                                 break;
-                                            vector3 = vector4;
+                                            runStart = previous;
                                         }
                                         if (val < y)// le contour décendait
                                         {
                                             if (MathUtils.IsLower(vector2.Y, y, _eps))// est il encore en dessous ?
                                                 continue;
                                             else
-                                                interSects.Add(vector3);
+                                                interSects.Add(runStart);
                                         }
                                         else// le contour montait
                                         {
@@ -241,7 +240,7 @@ namespace MivoDor.Datas
                                 double s = (y - vector0.Y) / (vector1.Y - vector0.Y);
                                 // Y stores the support's index so that it survives sorting by X.
                                 // It is cast back to int when the load is credited.
-                                interSects2.Add(new XYZ(vector0.X + (vector1.X - vector0.X) * s, (double)i, 0));
+                                interSects2.Add(new XYZ(vector0.X + (vector1.X - vector0.X) * s, i, 0));
                             }
                             // tester le signe du résultat, si il y a un changement de +|- vers -|+ : un poutre à été traversée, on doit l'ajouter à la description globale de la poutre
                             interSects2.Sort(delegate(XYZ a, XYZ b) { return a.X.CompareTo(b.X); });

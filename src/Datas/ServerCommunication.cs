@@ -194,42 +194,42 @@ namespace MivoDor.Datas
                                         affect.Solutions.Clear();
                                         alternativeFound = true;
                                     }
-                                    BeamAffectations.Affectation.AlternateSolution as1 = new BeamAffectations.Affectation.AlternateSolution();
+                                    BeamAffectations.Affectation.AlternateSolution alternate = new BeamAffectations.Affectation.AlternateSolution();
                                     foreach (XmlNode node3 in node2.ChildNodes)
                                     {
                                         if (node3.Name.ToLower() == "family")
                                         {
-                                            as1.Family = node3.InnerText;
+                                            alternate.Family = node3.InnerText;
                                         }
                                         else if (node3.Name.ToLower() == "calibre")
                                         {
-                                            as1.Calibre = node3.InnerText;
+                                            alternate.Calibre = node3.InnerText;
                                         }
                                         else if (node3.Name.ToLower() == "nuance")
                                         {
-                                            as1.SteelGrade = node3.InnerText;
+                                            alternate.SteelGrade = node3.InnerText;
                                         }
                                         else if (node3.Name.ToLower() == "diametre")
                                         {
-                                            as1.Diametre = node3.InnerText;
+                                            alternate.Diametre = node3.InnerText;
                                         }
                                         else if (node3.Name.ToLower() == "spacing")
                                         {
-                                            as1.Spacing = node3.InnerText;
+                                            alternate.Spacing = node3.InnerText;
                                         }
                                     }
-                                    affect.Solutions.Add(as1);
+                                    affect.Solutions.Add(alternate);
                                 }
                             }
                             if (!alternativeFound)
                             {
                                 affect.CurrentSolutionIndex = 0;
                             }
-                            BeamAffectations.Affectation fau = bAffect.Affectations.Find(x => x.IsEqual(affect));
+                            BeamAffectations.Affectation sameAnswer = bAffect.Affectations.Find(x => x.IsEqual(affect));
                             
-                            if (fau != null && affect.Ids.Count > 0)
+                            if (sameAnswer != null && affect.Ids.Count > 0)
                             {
-                                fau.Ids.Add(affect.Ids[0]);
+                                sameAnswer.Ids.Add(affect.Ids[0]);
                             }
                             else if (affect.Ids.Count > 0 || bAffect.Affectations.Count == 0)
                             {
@@ -250,8 +250,7 @@ namespace MivoDor.Datas
 
             string strContent = "&input_data=" + Uri.EscapeDataString(xml);
 
-            byte[] byteContent;
-            byteContent = System.Text.Encoding.UTF8.GetBytes(strContent);
+            byte[] byteContent = System.Text.Encoding.UTF8.GetBytes(strContent);
 
             request.ContentLength = byteContent.Length;
 
