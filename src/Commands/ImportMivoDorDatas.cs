@@ -204,19 +204,19 @@ namespace MivoDor.Commands
 
                         // Initialisation des types de profilés à importer
                         string sPath = System.IO.Path.Combine(System.IO.Path.Combine(sMyDocumentPath, "MivoDor", "Familles_MivoDor"), "2019");
-                        string sIPEurl = System.IO.Path.Combine(sPath, "IPE.rfa");
+                        string sIPEPath = System.IO.Path.Combine(sPath, "IPE.rfa");
 
                         // Chargement type profilé i
                         ElementId sIpeFamilyType = null;
                         ElementId sIpePoteauFamilyType = null;
                         progress.UpdateStatus("Import des ossatures IPE MivoDor", 30);
                         {
-                            if (File.Exists(sIPEurl))
+                            if (File.Exists(sIPEPath))
                             {
                                 FamilySymbol symbolIPE = null;
                                 // Each file loads a plain type and a connected variant; a missing
                                 // file silently skips both.
-                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sIPEurl, "IPE000_MivoDor",
+                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sIPEPath, "IPE000_MivoDor",
                                     new FamilyLoadOptions(), out symbolIPE);
                                 if (symbolIPE != null)
                                 {
@@ -224,69 +224,69 @@ namespace MivoDor.Commands
                                 }
 
                                 symbolIPE = null;
-                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sIPEurl, "IPE000_MivoDor_Connectée",
+                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sIPEPath, "IPE000_MivoDor_Connectée",
                                     new FamilyLoadOptions(), out symbolIPE);
                             }
                         }
 
                         // Chargement type profilé HEA
-                        string sIPEHEAurl = System.IO.Path.Combine(sPath, "HE-A.rfa");
+                        string sHEAPath = System.IO.Path.Combine(sPath, "HE-A.rfa");
 
                         progress.UpdateStatus("Import des ossatures HE-A MivoDor", 40);
                         {
-                            if (File.Exists(sIPEHEAurl))
+                            if (File.Exists(sHEAPath))
                             {
-                                FamilySymbol symbolIPE = null;
-                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sIPEHEAurl, "HEA000_MivoDor",
-                                    new FamilyLoadOptions(), out symbolIPE);
-                                symbolIPE = null;
-                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sIPEHEAurl, "HEA000_MivoDor_Connectée",
-                                    new FamilyLoadOptions(), out symbolIPE);
+                                FamilySymbol symbol = null;
+                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sHEAPath, "HEA000_MivoDor",
+                                    new FamilyLoadOptions(), out symbol);
+                                symbol = null;
+                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sHEAPath, "HEA000_MivoDor_Connectée",
+                                    new FamilyLoadOptions(), out symbol);
                             }
                         }
 
                         // Chargement type profilé HEB
-                        string sIPEHEBurl = System.IO.Path.Combine(sPath, "HE-B.rfa");
+                        string sHEBPath = System.IO.Path.Combine(sPath, "HE-B.rfa");
                         progress.UpdateStatus("Import des ossatures HE-B MivoDor", 50);
                         {
-                            if (File.Exists(sIPEHEBurl))
+                            if (File.Exists(sHEBPath))
                             {
-                                FamilySymbol symbolIPE = null;
-                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sIPEHEBurl, "HEB000_MivoDor",
-                                    new FamilyLoadOptions(), out symbolIPE);
-                                symbolIPE = null;
-                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sIPEHEBurl, "HEB000_MivoDor_Connectée",
-                                    new FamilyLoadOptions(), out symbolIPE);
+                                FamilySymbol symbol = null;
+                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sHEBPath, "HEB000_MivoDor",
+                                    new FamilyLoadOptions(), out symbol);
+                                symbol = null;
+                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sHEBPath, "HEB000_MivoDor_Connectée",
+                                    new FamilyLoadOptions(), out symbol);
                             }
                         }
 
                         // Chargement type profilé CB
-                        string sIPECBurl = Path.Combine(sPath, "Poutre CB.rfa");
+                        string sCBPath = Path.Combine(sPath, "Poutre CB.rfa");
                         progress.UpdateStatus("Import des ossatures CB MivoDor", 60);
                         {
-                            if (File.Exists(sIPECBurl))
+                            if (File.Exists(sCBPath))
                             {
-                                FamilySymbol symbolIPE = null;
+                                FamilySymbol symbol = null;
 
                                 // The CB family has only a connected type loaded, so it never
                                 // becomes a default.
-                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sIPECBurl, "PoutreCB000_MivoDor_Connectée",
-                                    new FamilyLoadOptions(), out symbolIPE);
+                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sCBPath, "PoutreCB000_MivoDor_Connectée",
+                                    new FamilyLoadOptions(), out symbol);
                             }
                         }
 
                         // Chargement poteau i
                         progress.UpdateStatus("Import des poteaux IPE MivoDor", 70);
                         {
-                            string sIPEPoteauurl = System.IO.Path.Combine(sPath, "Poteau IPE.rfa");
-                            if (File.Exists(sIPEPoteauurl))
+                            string sPoteauIPEPath = System.IO.Path.Combine(sPath, "Poteau IPE.rfa");
+                            if (File.Exists(sPoteauIPEPath))
                             {
-                                FamilySymbol symbolIPE = null;
-                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sIPEPoteauurl, "IPE000_MivoDor",
-                                    new FamilyLoadOptions(), out symbolIPE);
-                                if (symbolIPE != null)
+                                FamilySymbol symbol = null;
+                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sPoteauIPEPath, "IPE000_MivoDor",
+                                    new FamilyLoadOptions(), out symbol);
+                                if (symbol != null)
                                 {
-                                    sIpePoteauFamilyType = symbolIPE.Id;
+                                    sIpePoteauFamilyType = symbol.Id;
                                 }
 
                             }
@@ -295,24 +295,24 @@ namespace MivoDor.Commands
                         // Chargement poteau HEA
                         progress.UpdateStatus("Import des poteaux HE-A MivoDor", 80);
                         {
-                            string sIPEPoteaueHAurl = System.IO.Path.Combine(sPath, "Poteau HE-A.rfa");
-                            if (File.Exists(sIPEPoteaueHAurl))
+                            string sPoteauHEAPath = System.IO.Path.Combine(sPath, "Poteau HE-A.rfa");
+                            if (File.Exists(sPoteauHEAPath))
                             {
-                                FamilySymbol symbolIPE = null;
-                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sIPEPoteaueHAurl, "HEA000_MivoDor",
-                                    new FamilyLoadOptions(), out symbolIPE);
+                                FamilySymbol symbol = null;
+                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sPoteauHEAPath, "HEA000_MivoDor",
+                                    new FamilyLoadOptions(), out symbol);
                             }
                         }
 
                         // Chargement poteau HEB
                         progress.UpdateStatus("Import des poteaux HE-B MivoDor", 90);
                         {
-                            string sIPEPoteaueHBurl = System.IO.Path.Combine(sPath, "Poteau HE-B.rfa");
-                            if (File.Exists(sIPEPoteaueHBurl))
+                            string sPoteauHEBPath = System.IO.Path.Combine(sPath, "Poteau HE-B.rfa");
+                            if (File.Exists(sPoteauHEBPath))
                             {
-                                FamilySymbol symbolIPE = null;
-                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sIPEPoteaueHBurl, "HEB000_MivoDor",
-                                    new FamilyLoadOptions(), out symbolIPE);
+                                FamilySymbol symbol = null;
+                                CommandData.Application.ActiveUIDocument.Document.LoadFamilySymbol(sPoteauHEBPath, "HEB000_MivoDor",
+                                    new FamilyLoadOptions(), out symbol);
                             }
                         }
 

@@ -71,22 +71,22 @@ namespace MivoDor.Datas
             // For each beam carried by this beam, the supported beam's end closer to this beam's
             // start point is recorded as a force handle. Points already present within _eps on
             // each axis are not added again.
-            foreach (StructuralBeamInfo stf in mBeams)
+            foreach (StructuralBeamInfo beam in mBeams)
             {
-                foreach (StructuralElementInfo child in stf.AllSupportedChilds)
+                foreach (StructuralElementInfo child in beam.AllSupportedChilds)
                 {
                     if (child is StructuralBeamInfo)
                     {
-                        StructuralBeamInfo l = child as StructuralBeamInfo;
-                        XYZ p = l.StartPt;
-                        XYZ diff = stf.StartPt - l.StartPt;
-                        if ((stf.StartPt - l.EndPt).GetLength() < diff.GetLength())
+                        StructuralBeamInfo childBeam = child as StructuralBeamInfo;
+                        XYZ p = childBeam.StartPt;
+                        XYZ diff = beam.StartPt - childBeam.StartPt;
+                        if ((beam.StartPt - childBeam.EndPt).GetLength() < diff.GetLength())
                         {
-                            p = l.EndPt;
+                            p = childBeam.EndPt;
                         }
 
                         bool found = false;
-                        foreach (XYZ handle in stf.ForceHandles)
+                        foreach (XYZ handle in beam.ForceHandles)
                         {
                             if (System.Math.Abs(handle.X - p.X) < _eps && System.Math.Abs(handle.Y - p.Y) < _eps && System.Math.Abs(handle.Z - p.Z) < _eps)
                             {
@@ -96,7 +96,7 @@ namespace MivoDor.Datas
                         }
                         if (!found)
                         {
-                            stf.ForceHandles.Add(p);
+                            beam.ForceHandles.Add(p);
                         }
                     }
                 }
